@@ -1,0 +1,10 @@
+namespace SyvoVel.Integrations.QRDisplay
+{
+    public enum QRDisplayType
+    {
+        /// <summary>
+        /// Mertech is pinned to 0.
+        /// </summary>
+        Mertech = 0
+    }
+}

@@ -1,0 +1,9 @@
+using static SyvoVel.Controllers.SettingsController;
+
+namespace SyvoVel.CSDebug
+{
+    /// <summary>
+    /// Levels run from least to most severe, with Info at 0.
+    /// </summary>
+    public enum LogType { Info, Warn, Error }
+}
