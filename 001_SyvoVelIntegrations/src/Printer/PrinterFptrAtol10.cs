@@ -107,7 +107,7 @@ namespace SyvoVel.Integrations.Printer
             // and not rely on the flags.
             if (res != 0x00)
             {
-                status = new PrinterShortStatus(opened: false, paperNearEnd: false, paperOut: false, cashDrawerOpened: false);
+                status = new PrinterShortStatus(isCoverOpened: false, isPaperNearEnd: false, isPaperPresent: false, isCashDrawerOpened: false);
                 return res;
             }
 

@@ -396,8 +396,8 @@ namespace SyvoVel.Integrations.Printer
             drvfr.Summ15 = doc.Sum - doc.Orders.Sum(x => x.Sum);
             drvfr.DiscountOnCheck = 0;
             drvfr.StringForPrinting = "";
-            var closeResult = drvfr.FNCloseCheckEx();
-            if (closeResult != 0)
+            var closeCheckResult = drvfr.FNCloseCheckEx();
+            if (closeCheckResult != 0)
             {
                 return GetResultCode();
             }
@@ -525,8 +525,8 @@ namespace SyvoVel.Integrations.Printer
             drvfr.Summ15 = doc.Sum - doc.Orders.Sum(x => x.Sum);
             drvfr.DiscountOnCheck = 0;
             drvfr.StringForPrinting = "";
-            var closeResult = drvfr.FNCloseCheckEx();
-            if (closeResult != 0)
+            var closeCheckResult = drvfr.FNCloseCheckEx();
+            if (closeCheckResult != 0)
             {
                 return GetResultCode();
             }
@@ -655,8 +655,8 @@ namespace SyvoVel.Integrations.Printer
             // scaled position total.
             drvfr.DiscountOnCheck = 0;
             drvfr.StringForPrinting = "";
-            var closeResult = drvfr.FNCloseCheckEx();
-            if (closeResult != 0)
+            var closeCheckResult = drvfr.FNCloseCheckEx();
+            if (closeCheckResult != 0)
             {
                 return GetResultCode();
             }

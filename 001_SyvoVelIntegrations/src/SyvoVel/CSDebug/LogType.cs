@@ -1,5 +1,3 @@
-using static SyvoVel.Controllers.SettingsController;
-
 namespace SyvoVel.CSDebug
 {
     /// <summary>

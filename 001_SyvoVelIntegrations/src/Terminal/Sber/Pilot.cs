@@ -43,7 +43,7 @@ namespace SyvoVel.Integrations.Terminal.Sber
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct AuthAnswer14
+    public struct AuthAnswer13
     {
         /// <summary>
         /// The base answer comes first, so the extended fields follow at the offsets the library

@@ -13,11 +13,11 @@ namespace SyvoVel.Integrations.Models.Terminal.Alfa
         [JsonProperty("request")]
         public Request Request { get; set; }
 
-        public AlfaRequest(string operation, decimal amount = 0, string rrn = "")
+        public AlfaRequest(string operation, decimal amount = 0, string referenceNumber = "")
         {
             // The amount is sent as an integer string in kopecks. The cast truncates rather than
             // rounds, so 12.345 becomes "1234", and the default 0 becomes "0".
-            Request = new Request(operation, string.Format("{0}", (int)(amount * 100)), rrn);
+            Request = new Request(operation, string.Format("{0}", (int)(amount * 100)), referenceNumber);
         }
     }
 

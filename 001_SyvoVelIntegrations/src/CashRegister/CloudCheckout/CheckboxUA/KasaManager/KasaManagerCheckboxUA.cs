@@ -1,5 +1,5 @@
 using SyvoVel.Integrations.CloudCheckout;
-using SyvoVel.Integrations.CloudCheckout.CheckboxUA.CheckboxDTO;
+using static SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager.KasaManagerCheckboxDTO;
 using SyvoVel.Integrations.Models.CloudCheckout;
 using Newtonsoft.Json;
 using System;
