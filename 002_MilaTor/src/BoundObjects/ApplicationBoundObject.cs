@@ -21,7 +21,7 @@ namespace MilaTor.BoundObjects
 		/// <param name="callback">Функция обратного вызова</param>
 		public void Run(string type, string data, IJavascriptCallback callback)
 		{
-			Log.WriteLine(LogType.OK, $"Request app: {nameof(type)} = {type}");
+			Log.WriteLine(LogType.Info, $"Request app: {nameof(type)} = {type}");
 
 			switch (type)
 			{
@@ -89,7 +89,7 @@ namespace MilaTor.BoundObjects
 					await callback.ExecuteAsync(appInfo);
 				}
 
-				Log.WriteLine(LogType.OK, $"Reply from app on application info: {nameof(appInfo)} = {appInfo}");
+				Log.WriteLine(LogType.Info, $"Reply from app on application info: {nameof(appInfo)} = {appInfo}");
 			}
 			catch (Exception ex)
 			{
@@ -107,7 +107,7 @@ namespace MilaTor.BoundObjects
 		{
 			try
 			{
-				Log.WriteLine(LogType.OK, $"Processing set info request: {nameof(json)} = {json}");
+				Log.WriteLine(LogType.Info, $"Processing set info request: {nameof(json)} = {json}");
 
 				SetInfoRequest request = JsonConvert.DeserializeObject<SetInfoRequest>(json);
 
@@ -129,7 +129,7 @@ namespace MilaTor.BoundObjects
 
 				if (request.Language != null)
 				{
-					Log.WriteLine(LogType.OK, $"Changing language: {TranslationSource.Instance.CurrentLanguage} -> {request.Language}");
+					Log.WriteLine(LogType.Info, $"Changing language: {TranslationSource.Instance.CurrentLanguage} -> {request.Language}");
 					
 					// Runs on the UI thread because switching language raises ApplyTexts on
 					// windows such as WindowMain, which must touch their controls from that
@@ -142,7 +142,7 @@ namespace MilaTor.BoundObjects
 					});
 				}
 
-				await SendResponseAsync(callback, LogType.OK, true, String.Empty, String.Empty);
+				await SendResponseAsync(callback, LogType.Info, true, String.Empty, String.Empty);
 			}
 			catch (Exception ex)
 			{

@@ -35,7 +35,7 @@ namespace MilaTor.BoundObjects
         /// </summary>
         public void Run(string type, string data, IJavascriptCallback callback)
         {
-            Log.WriteLine(LogType.Debug, $"Request cloudCheckout: type = {type}");
+            Log.WriteLine(LogType.Info, $"Request cloudCheckout: type = {type}");
 
             if (!Settings.Default.UseCloudCheckout)
             {
@@ -46,7 +46,7 @@ namespace MilaTor.BoundObjects
                     {
                         // The disabled reply is the only one that sends fiscalStatus false and
                         // success true; every other failure path sends fiscalStatus true.
-                        await SendResponseAsync(callback, LogType.Debug, true, false, 0, string.Empty, Strings.Error_CloudCheckoutDisabled);
+                        await SendResponseAsync(callback, LogType.Info, true, false, 0, string.Empty, Strings.Error_CloudCheckoutDisabled);
                     });
 
                 return;
@@ -93,11 +93,11 @@ namespace MilaTor.BoundObjects
             Log.WriteLine(logType, $"Reply from cloudCheckout: isSuccess = {isSuccess}, resultCode = {resultCode}, message = {message}");
 
             var response = new CloudCheckoutResponse(
-                isSuccess: isSuccess,
+                status: isSuccess,
                 fiscalStatus: fiscalStatus,
-                resultCode: resultCode,
-                checkInfo: checkInfo,
-                description: message
+                code: resultCode,
+                relationId: checkInfo,
+                desc: message
             );
 
             // Disposing the callback here means each callback gets exactly one reply; a second
@@ -113,7 +113,7 @@ namespace MilaTor.BoundObjects
         {
             try
             {
-                Log.WriteLine(LogType.Debug, $"Processing cloudCheckout request: json = {json}");
+                Log.WriteLine(LogType.Info, $"Processing cloudCheckout request: json = {json}");
 
                 var data = JsonConvert.DeserializeObject<T>(json);
                 // DeserializeObject returns null for the JSON literal null or empty input, which
@@ -137,7 +137,7 @@ namespace MilaTor.BoundObjects
                 // A zero result code is success; any other value is sent back as a failure with
                 // that code. Check info and description are read after the operation finishes, so
                 // they describe this operation's result.
-                await SendResponseAsync(callback, LogType.Debug, result == 0, true, result, cloudCheckout.GetCheckInfo(), cloudCheckout.GetResultDescription());
+                await SendResponseAsync(callback, LogType.Info, result == 0, true, result, cloudCheckout.GetCheckInfo(), cloudCheckout.GetResultDescription());
             }
             catch (JsonReaderException)
             {

@@ -20,7 +20,7 @@ namespace MilaTor.BoundObjects
 		/// <param name="callback">Функция обратного вызова</param>
 		public void Run(string type, string data, IJavascriptCallback callback)
 		{
-			Log.WriteLine(LogType.OK, $"Request receiptPrinter: {nameof(type)} = {type}");
+			Log.WriteLine(LogType.Info, $"Request receiptPrinter: {nameof(type)} = {type}");
 
 			// When the printer is off, nothing is sent and the page's callback is never called or
 			// disposed.
@@ -76,7 +76,7 @@ namespace MilaTor.BoundObjects
 		{
 			try
 			{
-				Log.WriteLine(LogType.OK, $"Processing receiptPrinter request: {nameof(json)} = {json}");
+				Log.WriteLine(LogType.Info, $"Processing receiptPrinter request: {nameof(json)} = {json}");
 
 				ReceiptPrinterRequest data = JsonConvert.DeserializeObject<ReceiptPrinterRequest>(json);
 
@@ -100,7 +100,7 @@ namespace MilaTor.BoundObjects
 				// comes back to the page as an error.
 				ReceiptPrinter.PrintPosReceipt(data.Receipt, int.Parse(Settings.Default.ReceiptSize));
 
-				await SendResponseAsync(callback, LogType.OK, true, string.Empty);
+				await SendResponseAsync(callback, LogType.Info, true, string.Empty);
 			}
 			catch (Exception ex)
 			{

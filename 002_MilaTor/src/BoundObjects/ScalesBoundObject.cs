@@ -35,7 +35,7 @@ namespace MilaTor.BoundObjects
 
         public void Run(string type, IJavascriptCallback callback)
         {
-            Log.WriteLine(LogType.Information, $"Request scales: type = {type}");
+            Log.WriteLine(LogType.Info, $"Request scales: type = {type}");
 
             // An empty scales number means scales are off; every command is refused with an error
             // reply.
@@ -82,7 +82,7 @@ namespace MilaTor.BoundObjects
             {
                 try
                 {
-                    await SendResponseAsync(callback, LogType.Information, true, weight);
+                    await SendResponseAsync(callback, LogType.Info, true, weight);
                 }
                 catch (Exception ex)
                 {
@@ -100,12 +100,12 @@ namespace MilaTor.BoundObjects
                 this.callback = callback;
                 switch (scales.type)
                 {
-                    case ScalesType.Cas:
+                    case ScalesType.CAS_SWN:
                         // Each start adds another handler without removing the previous one, so
                         // repeated starts without a stop send each reading more than once.
                         scales.scalesPort.DataReceived += ScalesCasswnDataReceived;
                         break;
-                    case ScalesType.Massak:
+                    case ScalesType.Massa_K:
                         scales.scalesPort.DataReceived += ScalesMassakDataReceived;
                         break;
                     case ScalesType.Mertech:
@@ -121,10 +121,10 @@ namespace MilaTor.BoundObjects
             {
                 switch (scales.type)
                 {
-                    case ScalesType.Cas:
+                    case ScalesType.CAS_SWN:
                         scales.scalesPort.DataReceived -= ScalesCasswnDataReceived;
                         break;
-                    case ScalesType.Massak:
+                    case ScalesType.Massa_K:
                         scales.scalesPort.DataReceived -= ScalesMassakDataReceived;
                         break;
                     // The Mertech handler is never unsubscribed here; only its last-value memory

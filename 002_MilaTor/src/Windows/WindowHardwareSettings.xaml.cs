@@ -264,15 +264,15 @@ namespace MilaTor.Windows
 
             switch (type)
             {
-                case ScalesType.CasSWN:
+                case ScalesType.CAS_SWN:
                     docsLabelText = string.Format(Strings.Common_DocumentationFor, "CAS SWN");
                     docsLinkUrl = "https://milator.com";
                     break;
-                case ScalesType.MassaK:
+                case ScalesType.Massa_K:
                     docsLabelText = string.Format(Strings.Common_DocumentationFor, "Massa-K");
                     docsLinkUrl = "https://milator.com";
                     break;
-                case ScalesType.M_ER:
+                case ScalesType.Mertech:
                     docsLabelText = string.Format(Strings.Common_DocumentationFor, "M-ER");
                     docsLinkUrl = "https://milator.com";
                     break;

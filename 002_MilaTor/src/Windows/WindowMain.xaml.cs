@@ -7,6 +7,7 @@ using MilaTor.Properties;
 using MilaTor.BoundObjects;
 using CefSharp;
 using SyvoVel.Browser;
+using SyvoVel.Const;
 using SyvoVel.CSDebug;
 using SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG;
 using SyvoVel.Integrations.CloudCheckout;
@@ -124,6 +125,7 @@ namespace MilaTor.Windows
 
 		private void InitializeWebBrowser()
 		{
+			chromiumWebBrowser.Address = Res.Consts.URL_HOST_FENREZA;
 			chromiumWebBrowser.LifeSpanHandler = new CSLifeSpanHandler();
 			chromiumWebBrowser.MenuHandler = new CSContextMenuHandler();
 
@@ -239,7 +241,7 @@ namespace MilaTor.Windows
 				// switched-off one is cleared.
 				if (Settings.Default.UseCloudCheckout == false)
 				{
-					SetupCloudCheckout(CloudCheckoutType.Unknown);
+					SetupCloudCheckout(CloudCheckoutType.None);
 				}
 			}
 
