@@ -13,6 +13,8 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
     /// </summary>
     public class CheckboxUA : ICloudCheckout
     {
+        public static string BaseAddress = "https://checkbox.fiscal-gateway.example/";
+
         /// <summary>
         /// Not readonly because SetNewToken replaces it; requests built afterwards carry the new
         /// token.
@@ -33,7 +35,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
         {
             var client = new HttpClient
             {
-                BaseAddress = new System.Uri("https://checkbox.fiscal-gateway.example/"),
+                BaseAddress = new System.Uri(BaseAddress),
                 DefaultRequestHeaders =
                 {
                     Authorization = new AuthenticationHeaderValue("YOUR_API_TOKEN", "Bearer")

@@ -19,6 +19,9 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
     /// </summary>
     public class WebkassaKZ : ICloudCheckout
     {
+        public static string BaseAddress = "https://kkm.webkassa.kz/api/v4/";
+        public static string TestBaseAddress = "https://devkkm.webkassa.kz/api/v4/";
+
         private string AuthToken;
         private readonly string CashboxUniqueNumber;
         private readonly bool IsTest;
@@ -41,7 +44,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
         {
             return new HttpClient
             {
-                BaseAddress = new Uri(IsTest ? "https://devkkm.webkassa.kz/api/v4/" : "https://kkm.webkassa.kz/api/v4/"),
+                BaseAddress = new Uri(IsTest ? TestBaseAddress : BaseAddress),
                 DefaultRequestHeaders = { { "X-API-KEY", IsTest ? "<WEBKASSA_TEST_API_KEY>" : "<WEBKASSA_API_KEY>" } }
             };
         }

@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using CefSharp;
+using MilaTor.BoundObjects;
+using MilaTor.Properties;
+using SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager;
+using SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG;
+using SyvoVel.Integrations.CloudCheckout;
+using SyvoVel.Integrations.CloudCheckout.CheckboxUA;
+using SyvoVel.Integrations.CloudCheckout.WebkassaKZ;
+using SyvoVel.Integrations.Scales;
+using SyvoVel.Localization;
+
+namespace Example
+{
+    /// <summary>
+    /// Plays the web till page against the objects that WindowMain binds to it (see README):
+    ///   Example.exe kkm &lt;CheckboxUA|KasaManager|WebkassaKZ|NewCasKG&gt; &lt;operation&gt; &lt;file.json&gt;
+    ///   Example.exe &lt;scales|receipt_printer|app&gt; &lt;operation&gt; [file.json]
+    /// Credentials and the printer come from the environment, as the settings windows would have
+    /// saved them: MILATOR_LOGIN, MILATOR_PASSWORD, MILATOR_LICENCE_KEY, MILATOR_CASHBOX,
+    /// MILATOR_PRINTER.
+    /// </summary>
+    public static class Program
+    {
+        /// <summary>
+        /// The page's callback: the reply that reaches it is printed.
+        /// </summary>
+        private class PageCallback : IJavascriptCallback
+        {
+            public readonly TaskCompletionSource<string> Reply = new TaskCompletionSource<string>();
+
+            public Task<JavascriptResponse> ExecuteAsync(params object[] parms)
+            {
+                Reply.TrySetResult((string)parms[0]);
+                return Task.FromResult(new JavascriptResponse { Success = true });
+            }
+
+            public void Dispose() { }
+        }
+
+        public static int Main(string[] args)
+        {
+            try
+            {
+                return Run(args).GetAwaiter().GetResult();
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex);
+                return 1;
+            }
+        }
+
+        private static string Env(string name) => Environment.GetEnvironmentVariable(name) ?? "";
+
+        private static async Task<int> Run(string[] args)
+        {
+            if (args.Length < 2 || (args[0] == "kkm" && args.Length < 4))
+            {
+                Console.Error.WriteLine("usage: Example.exe kkm <CheckboxUA|KasaManager|WebkassaKZ|NewCasKG> <operation> <file.json>");
+                Console.Error.WriteLine("       Example.exe <scales|receipt_printer|app> <operation> [file.json]");
+                return 2;
+            }
+
+            string hardware = args[0];
+            string operation = hardware == "kkm" ? args[2] : args[1];
+            string file = hardware == "kkm" ? args[3] : args.Length > 2 ? args[2] : null;
+
+            // As the hardware window saves the receipt printer and InitializeReceiptPrinter applies it.
+            Settings.Default.ReceiptSize = "80";
+            Settings.Default.ReceiptPrinterName = Env("MILATOR_PRINTER");
+            Settings.Default.UseReceiptPrinter = Env("MILATOR_PRINTER") != "";
+            ReceiptPrinter.PrinterName = Settings.Default.ReceiptPrinterName;
+
+            // As WindowMain.InitializeBoundObjects builds them.
+            CloudCheckoutBoundObject cloudCheckoutBoundObject = new CloudCheckoutBoundObject(null);
+            ScalesBoundObject scalesBoundObject = new ScalesBoundObject(new Scales(Settings.Default.ScalesNumber, Settings.Default.ScalesType));
+            BoundObject boundObject = new BoundObject(cloudCheckoutBoundObject, scalesBoundObject, new ReceiptPrinterBoundObject(), new ApplicationBoundObject());
+
+            if (hardware == "kkm")
+            {
+                ICloudCheckout cloudCheckout = await ConnectCloudCheckout(args[1]);
+                cloudCheckoutBoundObject.SetCloudCheckout(cloudCheckout);
+            }
+
+            PageCallback callback = new PageCallback();
+            boundObject.Run(hardware, operation, file == null ? "" : File.ReadAllText(file), callback);
+
+            if (await Task.WhenAny(callback.Reply.Task, Task.Delay(TimeSpan.FromSeconds(30))) != callback.Reply.Task)
+            {
+                Console.WriteLine("(no reply)");
+                return 1;
+            }
+            Console.WriteLine(callback.Reply.Task.Result);
+            return 0;
+        }
+
+        /// <summary>
+        /// Saves the settings that the cloud checkout windows would have saved, creates the
+        /// checkout as SetupCloudCheckout does and connects it as ConnectToCloudCheckout does. The
+        /// two internet services are pointed at their stand-ins.
+        /// </summary>
+        private static async Task<ICloudCheckout> ConnectCloudCheckout(string name)
+        {
+            Settings.Default.UseCloudCheckout = true;
+            Settings.Default.CheckboxUA_IsKasaManager = name == "KasaManager";
+            Settings.Default.CheckboxUA_Login = Settings.Default.WebkassaKZ_Login = Env("MILATOR_LOGIN");
+            Settings.Default.CheckboxUA_Password = Settings.Default.WebkassaKZ_Password = Env("MILATOR_PASSWORD");
+            Settings.Default.CheckboxUA_LicenceKey = Env("MILATOR_LICENCE_KEY");
+            Settings.Default.WebkassaKZ_CashboxNumber = Env("MILATOR_CASHBOX");
+            CheckboxUA.BaseAddress = "http://127.0.0.1:9100/";
+            WebkassaKZ.BaseAddress = "http://127.0.0.1:9300/api/v4/";
+
+            CloudCheckoutType type = name == "KasaManager" ? CloudCheckoutType.CheckboxUA : (CloudCheckoutType)Enum.Parse(typeof(CloudCheckoutType), name);
+            ICloudCheckout cloudCheckout = null;
+            string login = "", password = "";
+            switch (type)
+            {
+                case CloudCheckoutType.CheckboxUA:
+                    cloudCheckout = Settings.Default.CheckboxUA_IsKasaManager
+                        ? (ICloudCheckout)new KasaManagerCheckboxUA()
+                        : new CheckboxUA(Settings.Default.CheckboxUA_AccessToken, Settings.Default.CheckboxUA_LicenceKey);
+                    login = Settings.Default.CheckboxUA_Login;
+                    password = Settings.Default.CheckboxUA_Password;
+                    break;
+                case CloudCheckoutType.WebkassaKZ:
+                    cloudCheckout = new WebkassaKZ(Settings.Default.WebkassaKZ_CashboxNumber, Settings.Default.WebkassaKZ_IsTest);
+                    login = Settings.Default.WebkassaKZ_Login;
+                    password = Settings.Default.WebkassaKZ_Password;
+                    break;
+                case CloudCheckoutType.NewCasKG:
+                    cloudCheckout = new NewCasKG();
+                    break;
+            }
+            Settings.Default.CloudCheckoutType = (int)type;
+
+            bool isSuccess = cloudCheckout != null && await cloudCheckout.SetNewToken(login, password) == 0;
+            Console.WriteLine(string.Format(isSuccess ? Strings.Main_ServiceConnected : Strings.Main_ServiceConnectionError, type));
+            return cloudCheckout;
+        }
+    }
+}
