@@ -25,6 +25,7 @@ namespace SyvoVel.Tests
 
         public Standins()
         {
+            if (Answers(9100)) throw new InvalidOperationException("The stand-in services already run; stop them first");
             string dll = Path.Combine(Root, "stubs", "Services", "bin", "Debug", "net10.0", "StandinServices.dll");
             process = Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{dll}\" --checkbox-login {Login} --checkbox-password {Password} --checkbox-licence-key {LicenceKey} " +
@@ -38,18 +39,23 @@ namespace SyvoVel.Tests
             WebkassaKZ.BaseAddress = "http://127.0.0.1:9300/api/v4/";
         }
 
+        private static bool Answers(int port)
+        {
+            try
+            {
+                using (new TcpClient("127.0.0.1", port)) return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
         public static void WaitForPort(int port)
         {
-            for (int i = 0; i < 300; i++)
+            for (int i = 0; i < 300; i++, Thread.Sleep(100))
             {
-                try
-                {
-                    using (new TcpClient("127.0.0.1", port)) return;
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(100);
-                }
+                if (Answers(port)) return;
             }
             throw new TimeoutException($"Nothing answers on port {port}");
         }
