@@ -9,8 +9,13 @@ using SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG;
 using SyvoVel.Integrations.CloudCheckout;
 using SyvoVel.Integrations.CloudCheckout.CheckboxUA;
 using SyvoVel.Integrations.CloudCheckout.WebkassaKZ;
+using SyvoVel.Integrations.Models.Printer;
+using SyvoVel.Integrations.Models.Printer.CS;
+using SyvoVel.Integrations.Printer;
 using SyvoVel.Integrations.Scales;
 using SyvoVel.Localization;
+using SyvoVel.Utils;
+using Newtonsoft.Json;
 
 namespace Example
 {
@@ -18,6 +23,8 @@ namespace Example
     /// Plays the web till page against the objects that WindowMain binds to it (see README):
     ///   Example.exe kkm &lt;CheckboxUA|KasaManager|WebkassaKZ|NewCasKG&gt; &lt;operation&gt; &lt;file.json&gt;
     ///   Example.exe &lt;scales|receipt_printer|app&gt; &lt;operation&gt; [file.json]
+    ///   Example.exe atol &lt;operation&gt; [file]            (the fiscal printer through PrinterFptrAtol10)
+    ///   Example.exe kkt_driver &lt;FptrAtol|ShtrihM&gt;      (the installed driver, from the registry)
     /// Credentials and the printer come from the environment, as the settings windows would have
     /// saved them: MILATOR_LOGIN, MILATOR_PASSWORD, MILATOR_LICENCE_KEY, MILATOR_CASHBOX,
     /// MILATOR_PRINTER.
@@ -57,6 +64,19 @@ namespace Example
 
         private static async Task<int> Run(string[] args)
         {
+            if (args.Length >= 2 && args[0] == "atol")
+            {
+                return RunAtol(args[1], args.Length > 2 ? File.ReadAllText(args[2]) : null);
+            }
+            if (args.Length >= 2 && args[0] == "kkt_driver")
+            {
+                PrinterType printerType = (PrinterType)Enum.Parse(typeof(PrinterType), args[1]);
+                Console.WriteLine("InstallDir: " + Helper.GetKktDriversInstallDir(printerType));
+                Console.WriteLine("DisplayVersion: " + Helper.GetKktDriversDisplayVersion(printerType));
+                Console.WriteLine("DisplayName: " + Helper.GetKktDriversDisplayName(printerType));
+                Console.WriteLine("PathTest: " + Helper.GetKktDriversPathTest(printerType));
+                return 0;
+            }
             if (args.Length < 2 || (args[0] == "kkm" && args.Length < 4))
             {
                 Console.Error.WriteLine("usage: Example.exe kkm <CheckboxUA|KasaManager|WebkassaKZ|NewCasKG> <operation> <file.json>");
@@ -95,6 +115,49 @@ namespace Example
             }
             Console.WriteLine(callback.Reply.Task.Result);
             return 0;
+        }
+
+        /// <summary>
+        /// Runs one IPrinter operation of the ATOL printer and prints its result as the till's
+        /// printer reply, or the data that the operation gives.
+        /// </summary>
+        private static int RunAtol(string operation, string data)
+        {
+            // The till switches the device on before it uses it.
+            IPrinter printer = new PrinterFptrAtol10();
+            printer.SetDeviceEnabled(true);
+            int code;
+            switch (operation)
+            {
+                case "get_name": Console.WriteLine(printer.GetName()); return 0;
+                case "get_version": Console.WriteLine(printer.GetVersion()); return 0;
+                case "get_taxation_types": Console.WriteLine(JsonConvert.SerializeObject(printer.GetTaxationTypes())); return 0;
+                case "report_ofd": Console.WriteLine(printer.ReportOfd()); return 0;
+                case "get_settings": Console.WriteLine(printer.GetSettings()); return 0;
+                case "get_short_status":
+                    code = printer.GetShortStatus(out PrinterShortStatus status);
+                    Console.WriteLine(JsonConvert.SerializeObject(status));
+                    break;
+                case "load_settings": code = printer.LoadSettings(data); break;
+                case "show_settings": code = printer.ShowSettings(IntPtr.Zero); break;
+                case "beep": code = printer.Beep(); break;
+                case "disable_cash_control": code = printer.DisableCashControl(); break;
+                case "open_shift": code = printer.PrintOpenShift(JsonConvert.DeserializeObject<CSDataShiftOpen>(data)); break;
+                case "close_shift": code = printer.PrintCloseShift(JsonConvert.DeserializeObject<CSDataShiftClose>(data)); break;
+                case "sale_doc": code = printer.PrintSaleDoc(JsonConvert.DeserializeObject<CSDocument>(data)); break;
+                case "return_sale_doc": code = printer.PrintReturnSaleDoc(JsonConvert.DeserializeObject<CSDocument>(data)); break;
+                case "loan_payment": code = printer.PrintLoanPaymentDoc(JsonConvert.DeserializeObject<CSLoanPaymentDoc>(data)); break;
+                case "cash_income": code = printer.PrintCashIncome(JsonConvert.DeserializeObject<CSOrder>(data)); break;
+                case "cash_outcome": code = printer.PrintCashOutcome(JsonConvert.DeserializeObject<CSOrder>(data)); break;
+                case "report_x": code = printer.PrintReportX(); break;
+                case "report_last_document": code = printer.PrintReportLastDocument(); break;
+                case "terminal_payment": code = printer.PrintTerminalPayment(data); break;
+                default:
+                    Console.Error.WriteLine("unknown operation: " + operation);
+                    return 2;
+            }
+            Console.WriteLine(JsonConvert.SerializeObject(new PrinterResponse(true, code == 0, code, printer.GetResultDescription(), printer.GetParamDescription())));
+            return code == 0 ? 0 : 1;
         }
 
         /// <summary>
