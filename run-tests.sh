@@ -10,6 +10,7 @@ command -v mono >/dev/null || missing+=(mono-complete)
 [ -x /usr/sbin/cupsd ] || missing+=(cups)
 [ -e /usr/lib/cups/backend/cups-pdf ] || missing+=(printer-driver-cups-pdf)
 command -v pdftotext >/dev/null || missing+=(poppler-utils)
+command -v gcc >/dev/null || missing+=(gcc)
 if [ ${#missing[@]} -gt 0 ]; then
     $SUDO apt-get update
     DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y "${missing[@]}"

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using CefSharp;
@@ -9,10 +10,18 @@ using SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG;
 using SyvoVel.Integrations.CloudCheckout;
 using SyvoVel.Integrations.CloudCheckout.CheckboxUA;
 using SyvoVel.Integrations.CloudCheckout.WebkassaKZ;
+using SyvoVel.Integrations.Models.Application;
 using SyvoVel.Integrations.Models.Printer;
+using SyvoVel.Integrations.Models.QRDisplay;
+using SyvoVel.Integrations.Models.QRDisplay.MertechJsonModels;
+using SyvoVel.Integrations.Models.Terminal;
 using SyvoVel.Integrations.Models.Printer.CS;
 using SyvoVel.Integrations.Printer;
+using SyvoVel.Integrations.QRDisplay;
 using SyvoVel.Integrations.Scales;
+using SyvoVel.Integrations.Terminal;
+using SyvoVel.Integrations.Terminal.Alfa;
+using SyvoVel.Integrations.Terminal.Sber;
 using SyvoVel.Localization;
 using SyvoVel.Utils;
 using Newtonsoft.Json;
@@ -25,6 +34,9 @@ namespace Example
     ///   Example.exe &lt;scales|receipt_printer|app&gt; &lt;operation&gt; [file.json]
     ///   Example.exe atol &lt;operation&gt; [file]            (the fiscal printer through PrinterFptrAtol10)
     ///   Example.exe kkt_driver &lt;FptrAtol|ShtrihM&gt;      (the installed driver, from the registry)
+    ///   Example.exe terminal &lt;Sber|Alfa&gt; &lt;operation&gt; [file.json | amount | text]
+    ///   Example.exe qr &lt;operation&gt; [file.json] [port]       (the Mertech QR display)
+    ///   Example.exe marking &lt;host&gt; &lt;port&gt; &lt;file.json&gt;      (the TSPIoT marking check)
     /// Credentials and the printer come from the environment, as the settings windows would have
     /// saved them: MILATOR_LOGIN, MILATOR_PASSWORD, MILATOR_LICENCE_KEY, MILATOR_CASHBOX,
     /// MILATOR_PRINTER.
@@ -67,6 +79,23 @@ namespace Example
             if (args.Length >= 2 && args[0] == "atol")
             {
                 return RunAtol(args[1], args.Length > 2 ? File.ReadAllText(args[2]) : null);
+            }
+            if (args.Length >= 3 && args[0] == "terminal")
+            {
+                return await RunTerminal(args[1], args[2], args.Length > 3 ? args[3] : null);
+            }
+            if (args.Length >= 2 && args[0] == "qr")
+            {
+                return await RunQRDisplay(args[1], args.Length > 2 ? File.ReadAllText(args[2]) : null, args.Length > 3 ? args[3] : null);
+            }
+            if (args.Length >= 4 && args[0] == "marking")
+            {
+                SyvoVel.Integrations.Application.IApplication application = new SyvoVel.Integrations.Application.Application(args[1], args[2]);
+                var (connected, error) = await application.CheckTspiotConnection();
+                Console.WriteLine($"connection: {connected} {error}");
+                var (checkedCode, content) = await application.CheckTspiotMarking(JsonConvert.DeserializeObject<CheckMarkingRequest>(File.ReadAllText(args[3])));
+                Console.WriteLine($"check: {checkedCode} {content}");
+                return checkedCode == 0 ? 0 : 1;
             }
             if (args.Length >= 2 && args[0] == "kkt_driver")
             {
@@ -158,6 +187,71 @@ namespace Example
             }
             Console.WriteLine(JsonConvert.SerializeObject(new PrinterResponse(true, code == 0, code, printer.GetResultDescription(), printer.GetParamDescription())));
             return code == 0 ? 0 : 1;
+        }
+
+        /// <summary>
+        /// Runs one card terminal operation and prints the terminal reply with its slip.
+        /// </summary>
+        private static async Task<int> RunTerminal(string type, string operation, string input)
+        {
+            ITerminal terminal = type == "Alfa" ? (ITerminal)new AlfaTerminal() : new SberTerminal();
+            SberTerminal sber = terminal as SberTerminal;
+            try
+            {
+                int code = 0;
+                TerminalRequest request = input != null && File.Exists(input) ? JsonConvert.DeserializeObject<TerminalRequest>(File.ReadAllText(input)) : default;
+                switch (operation)
+                {
+                    case "get_terminal_id": Console.WriteLine(await terminal.GetTerminalID()); return 0;
+                    case "check_connection": code = sber.CheckConnection(); break;
+                    case "report":
+                        // The statistics go to the trace only.
+                        Trace.Listeners.Add(new ConsoleTraceListener());
+                        sber.GetReport();
+                        break;
+                    case "show_qr": sber.ShowQrCodeDisplay(input); break;
+                    case "suspend": sber.SuspendTransaction(int.Parse(input)); break;
+                    case "commit": sber.CommitTransaction(int.Parse(input)); break;
+                    case "rollback": sber.RollBackTransaction(int.Parse(input)); break;
+                    case "close_shift": code = await terminal.CloseShift(); break;
+                    case "payment": code = await terminal.Payment(request); break;
+                    case "return": code = await terminal.Return(request); break;
+                    case "return_rrn": code = await terminal.ReturnRRN(request); break;
+                    default:
+                        Console.Error.WriteLine("unknown operation: " + operation);
+                        return 2;
+                }
+                Console.WriteLine(JsonConvert.SerializeObject(new TerminalResponse(code == 0, code, terminal.GetRRN(), string.Empty)));
+                Console.WriteLine(terminal.GetCheck());
+                return code == 0 ? 0 : 1;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(JsonConvert.SerializeObject(new TerminalResponse(false, -1, string.Empty, ex.Message)));
+                return 1;
+            }
+        }
+
+        /// <summary>
+        /// Runs one operation of the QR display; a payment waits until the customer pays or
+        /// cancels at the display.
+        /// </summary>
+        private static async Task<int> RunQRDisplay(string operation, string data, string port)
+        {
+            QRDisplayMertech display = new QRDisplayMertech();
+            int code;
+            switch (operation)
+            {
+                case "show_info_qr": code = await display.ShowInfoQR(); break;
+                case "show_payment_qr": code = await display.ShowPaymentQR(JsonConvert.DeserializeObject<QRDisplayPaymentRequest>(data)); break;
+                case "update_settings": code = await display.UpdateSettings(JsonConvert.DeserializeObject<QRDisplaySettingsRequest>(data), port); break;
+                case "get_settings": Console.WriteLine(JsonConvert.SerializeObject(await display.GetSettings())); return 0;
+                default:
+                    Console.Error.WriteLine("unknown operation: " + operation);
+                    return 2;
+            }
+            Console.WriteLine(JsonConvert.SerializeObject(new QRDisplayResponse(code == 200, code, display.GetResultDescription())));
+            return code == 200 ? 0 : 1;
         }
 
         /// <summary>

@@ -1,10 +1,12 @@
 // Stand-ins for the services that the till's library calls over HTTP, each on the loopback
-// address: the Checkbox fiscal gateway, Checkbox Kasa Manager, Webkassa and NewCas (see README).
-// They do the services' work from what their clients send: credentials and tokens, shifts, cash,
-// numbered documents, totals, and the refusals that the clients read.
+// address: the Checkbox fiscal gateway, Checkbox Kasa Manager, Webkassa and NewCas, and the local
+// services of the Alfa card terminal, the Mertech QR display and the TSPIoT marking module (see
+// README). They do the services' work from what their clients send: credentials and tokens, shifts,
+// cash, numbered documents, totals, and the refusals that the clients read.
 //
 //   dotnet StandinServices.dll --checkbox-login L --checkbox-password P --checkbox-licence-key K
 //       --webkassa-login L --webkassa-password P --webkassa-cashbox C
+//       --tspiot-login L --tspiot-password P [--tspiot-port 8443]
 using System.Text.Json.Nodes;
 
 var options = new Dictionary<string, string>();
@@ -22,6 +24,9 @@ var services = new List<WebApplication>
     KasaManager.Build("http://127.0.0.1:9200"),
     Webkassa.Build(Option("webkassa-url", "http://127.0.0.1:9300"), Option("webkassa-login"), Option("webkassa-password"), Option("webkassa-cashbox")),
     NewCas.Build("http://localhost:4445"),
+    AlfaTerminal.Build("http://127.0.0.1:40101"),
+    MertechDisplay.Build("http://localhost:1234"),
+    Tspiot.Build(int.Parse(Option("tspiot-port", "8443")), Option("tspiot-login"), Option("tspiot-password")),
 };
 
 await Task.WhenAll(services.Select(service => service.RunAsync()));

@@ -19,7 +19,7 @@ namespace SyvoVel.Tests
     /// </summary>
     public class Standins : IDisposable
     {
-        public const string Login = "cashier", Password = "secret", LicenceKey = "LK-1", Cashbox = "SWK00000001";
+        public const string Login = "cashier", Password = "secret", LicenceKey = "LK-1", Cashbox = "SWK00000001", TspiotPort = "8443";
         public static readonly string Root = FindRoot();
         private readonly Process process;
 
@@ -29,12 +29,16 @@ namespace SyvoVel.Tests
             string dll = Path.Combine(Root, "stubs", "Services", "bin", "Debug", "net10.0", "StandinServices.dll");
             process = Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{dll}\" --checkbox-login {Login} --checkbox-password {Password} --checkbox-licence-key {LicenceKey} " +
-                $"--webkassa-login {Login} --webkassa-password {Password} --webkassa-cashbox {Cashbox}")
+                $"--webkassa-login {Login} --webkassa-password {Password} --webkassa-cashbox {Cashbox} " +
+                $"--tspiot-login {Login} --tspiot-password {Password} --tspiot-port {TspiotPort}")
             { UseShellExecute = false });
-            foreach (int port in new[] { 9100, 9200, 9300, 4445 })
+            foreach (int port in new[] { 9100, 9200, 9300, 4445, 40101, 1234, int.Parse(TspiotPort) })
             {
                 WaitForPort(port);
             }
+            // Mono trusts the marking module's certificate once it is in the user's store.
+            Process.Start(new ProcessStartInfo("cert-sync", $"--quiet --user \"{Path.Combine(Path.GetDirectoryName(dll), "tspiot-localhost.pem")}\"")
+                { UseShellExecute = false }).WaitForExit();
             CheckboxUA.BaseAddress = "http://127.0.0.1:9100/";
             WebkassaKZ.BaseAddress = "http://127.0.0.1:9300/api/v4/";
         }
