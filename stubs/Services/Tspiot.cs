@@ -2,8 +2,9 @@
 // serves one register; its login and password (--tspiot-login, --tspiot-password) are handed out by
 // api/v1/settings/lm/{serial} and required, as Basic credentials, by api/v2/codes/check, which
 // answers each code from its form: a GS1 code ("01", a GTIN with its check digit, "21", a serial).
-// Its certificate, made for localhost on the first start, is kept in tspiot-localhost.pem beside
-// the program; Mono trusts it after `cert-sync --user tspiot-localhost.pem`.
+// Its certificate, made for localhost on the first start, is kept in
+// ~/.config/milator-standins/tspiot-localhost.pem, the same for every checkout and build; Mono
+// trusts it after `cert-sync --user ~/.config/milator-standins/tspiot-localhost.pem`.
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -17,9 +18,11 @@ static class Tspiot
 
     public static X509Certificate2 Certificate()
     {
-        string cert = Path.Combine(AppContext.BaseDirectory, "tspiot-localhost.pem"), key = Path.Combine(AppContext.BaseDirectory, "tspiot-localhost.key");
+        string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "milator-standins");
+        string cert = Path.Combine(folder, "tspiot-localhost.pem"), key = Path.Combine(folder, "tspiot-localhost.key");
         if (!File.Exists(cert) || !File.Exists(key))
         {
+            Directory.CreateDirectory(folder);
             using var rsa = RSA.Create(2048);
             var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             var names = new SubjectAlternativeNameBuilder();

@@ -36,9 +36,11 @@ namespace SyvoVel.Tests
             {
                 WaitForPort(port);
             }
-            // Mono trusts the marking module's certificate once it is in the user's store.
-            Process.Start(new ProcessStartInfo("cert-sync", $"--quiet --user \"{Path.Combine(Path.GetDirectoryName(dll), "tspiot-localhost.pem")}\"")
-                { UseShellExecute = false }).WaitForExit();
+            // Mono trusts the marking module's certificate once it is in the user's store. cert-sync
+            // first drops an older certificate of the same subject and adds the new one on a second run.
+            for (int i = 0; i < 2; i++)
+                Process.Start(new ProcessStartInfo("cert-sync", $"--quiet --user \"{Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "milator-standins", "tspiot-localhost.pem")}\"")
+                    { UseShellExecute = false }).WaitForExit();
             CheckboxUA.BaseAddress = "http://127.0.0.1:9100/";
             WebkassaKZ.BaseAddress = "http://127.0.0.1:9300/api/v4/";
         }
