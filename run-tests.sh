@@ -18,10 +18,10 @@ fi
 
 # The receipt printer's stand-in: CUPS with a printer "Receipt" that writes each job as a PDF
 # into ~/PDF.
-pgrep -x cupsd >/dev/null || $SUDO /usr/sbin/cupsd
+lpstat -r 2>/dev/null | grep -q "is running" || $SUDO /usr/sbin/cupsd
 for _ in $(seq 50); do lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 0.2; done
 lpstat -p Receipt >/dev/null 2>&1 ||
-    $SUDO lpadmin -p Receipt -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_noopt.ppd 2>/dev/null
+    $SUDO lpadmin -p Receipt -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_noopt.ppd
 
 dotnet build MilaTor.sln
 dotnet test tests/SyvoVel.Tests --no-build

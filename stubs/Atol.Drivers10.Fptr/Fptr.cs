@@ -100,7 +100,6 @@ namespace Atol.Drivers10.Fptr
         readonly Dictionary<int, object> input = new Dictionary<int, object>();
         readonly Dictionary<int, object> output = new Dictionary<int, object>();
         readonly Dictionary<string, string> state = new Dictionary<string, string>();
-        readonly Dictionary<string, uint> checkedCodes = new Dictionary<string, uint>();
         readonly string folder;
         bool opened;
         int error;
@@ -119,8 +118,8 @@ namespace Atol.Drivers10.Fptr
             Directory.CreateDirectory(folder);
         }
 
-        public string StatePath => Path.Combine(folder, "state.txt");
-        public string JournalPath => Path.Combine(folder, "journal.txt");
+        string StatePath => Path.Combine(folder, "state.txt");
+        string JournalPath => Path.Combine(folder, "journal.txt");
 
         #region Device state
 
@@ -596,7 +595,6 @@ namespace Atol.Drivers10.Fptr
 
         public int clearMarkingCodeValidationResult() => Run(() =>
         {
-            checkedCodes.Clear();
             pendingCode = null;
             return 0;
         });
@@ -622,7 +620,6 @@ namespace Atol.Drivers10.Fptr
         public int acceptMarkingCode() => Run(() =>
         {
             if (pendingCode == null) return Fail(62);
-            checkedCodes[pendingCode] = pendingResult;
             pendingCode = null;
             return 0;
         });

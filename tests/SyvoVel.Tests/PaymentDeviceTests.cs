@@ -50,6 +50,7 @@ namespace SyvoVel.Tests
             string slip = sber.GetCheck();
             Assert.Contains("Сумма: 1234.50 руб", slip);
             Assert.EndsWith("ОДОБРЕНО", slip);
+            Assert.DoesNotContain("копия кассира", slip);
             Assert.Equal("", sber.GetCheck());
         }
 
