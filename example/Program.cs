@@ -53,7 +53,7 @@ namespace Example
             public Task<JavascriptResponse> ExecuteAsync(params object[] parms)
             {
                 Reply.TrySetResult((string)parms[0]);
-                return Task.FromResult(new JavascriptResponse { Success = true });
+                return Task.FromResult(new JavascriptResponse());
             }
 
             public void Dispose() { }

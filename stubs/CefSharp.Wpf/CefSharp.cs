@@ -64,12 +64,7 @@ namespace CefSharp
         Task<JavascriptResponse> ExecuteAsync(params object[] parms);
     }
 
-    public class JavascriptResponse
-    {
-        public bool Success { get; set; }
-        public string Message { get; set; }
-        public object Result { get; set; }
-    }
+    public class JavascriptResponse { }
 
     public class JavascriptBindingSettings
     {
@@ -81,12 +76,13 @@ namespace CefSharp
     /// </summary>
     public class JavascriptObjectRepository
     {
+        private readonly IDictionary<string, object> objects = new Dictionary<string, object>();
+
         public JavascriptBindingSettings Settings { get; } = new JavascriptBindingSettings();
-        public IDictionary<string, object> Objects { get; } = new Dictionary<string, object>();
 
         public void Register(string name, object objectToBind)
         {
-            Objects[name] = objectToBind;
+            objects[name] = objectToBind;
         }
     }
 
@@ -105,12 +101,9 @@ namespace CefSharp
     /// </summary>
     public static class Cef
     {
-        public static bool IsInitialized { get; private set; }
-
         public static bool Initialize(CefSettingsBase settings)
         {
-            IsInitialized = settings != null;
-            return IsInitialized;
+            return settings != null;
         }
     }
 }

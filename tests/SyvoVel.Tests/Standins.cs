@@ -95,7 +95,7 @@ namespace SyvoVel.Tests
         public Task<JavascriptResponse> ExecuteAsync(params object[] parms)
         {
             reply.TrySetResult((string)parms[0]);
-            return Task.FromResult(new JavascriptResponse { Success = true });
+            return Task.FromResult(new JavascriptResponse());
         }
 
         public void Dispose() { }
