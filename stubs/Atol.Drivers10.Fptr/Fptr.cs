@@ -155,6 +155,25 @@ namespace Atol.Drivers10.Fptr
 
         bool ReceiptOpen => Get("receiptType") != "";
 
+        void ClearReceipt()
+        {
+            foreach (var key in new[] { "receiptType", "receiptTotal", "receiptPaid", "receiptCash", "receiptLines" })
+            {
+                state.Remove(key);
+            }
+        }
+
+        /// <summary>A receipt or cash move needs an open shift: 73 when closed, 68 when expired.</summary>
+        int ShiftRefusal()
+        {
+            switch (ShiftState())
+            {
+                case 0: return Fail(73);
+                case 2: return Fail(68);
+                default: return 0;
+            }
+        }
+
         void Print(IEnumerable<string> lines) => File.AppendAllLines(JournalPath, lines);
 
         /// <summary>
@@ -208,6 +227,7 @@ namespace Atol.Drivers10.Fptr
 
         object In(int id) => input.TryGetValue(id, out var value) ? value : null;
         string InString(int id) => Convert.ToString(In(id), CultureInfo.InvariantCulture) ?? "";
+        string InCode() => In(MARKING_CODE) is byte[] bytes ? Encoding.UTF8.GetString(bytes) : InString(MARKING_CODE);
         decimal InDecimal(int id) => In(id) == null ? 0m : Convert.ToDecimal(In(id), CultureInfo.InvariantCulture);
         static string Money(decimal value) => value.ToString("0.00", CultureInfo.InvariantCulture);
 
@@ -409,11 +429,7 @@ namespace Atol.Drivers10.Fptr
         int CashMove(string title, string key, int sign)
         {
             if (ReceiptOpen) return Fail(82);
-            switch (ShiftState())
-            {
-                case 0: return Fail(73);
-                case 2: return Fail(68);
-            }
+            if (ShiftRefusal() != 0) return -1;
             decimal sum = InDecimal(SUM);
             if (sum <= 0) return Fail(62);
             if (sign < 0 && sum > GetDecimal("cash")) return Fail(80);
@@ -434,17 +450,10 @@ namespace Atol.Drivers10.Fptr
         public int openReceipt() => Run(() =>
         {
             if (ReceiptOpen) return Fail(82);
-            switch (ShiftState())
-            {
-                case 0: return Fail(73);
-                case 2: return Fail(68);
-            }
+            if (ShiftRefusal() != 0) return -1;
             string type = InString(RECEIPT_TYPE);
             if (type != "1" && type != "2") return Fail(62);
             Set("receiptType", type);
-            Set("receiptTotal", 0);
-            Set("receiptPaid", 0);
-            Set("receiptLines", "");
             var head = new List<string> { type == "1" ? "Приход" : "Возврат прихода", "Кассир: " + Get("operator") };
             if (In(1055) != null) head.Add("СНО: " + InString(1055));
             if (In(1008) != null) head.Add("Покупатель: " + InString(1008));
@@ -469,8 +478,7 @@ namespace Atol.Drivers10.Fptr
             ReceiptLine(line);
             if (In(MARKING_CODE) != null)
             {
-                string code = In(MARKING_CODE) is byte[] bytes ? Encoding.UTF8.GetString(bytes) : InString(MARKING_CODE);
-                ReceiptLine($"    КМ {code}" + (In(MARKING_RESULT) != null ? $" результат проверки {InString(MARKING_RESULT)}" : ""));
+                ReceiptLine($"    КМ {InCode()}" + (In(MARKING_RESULT) != null ? $" результат проверки {InString(MARKING_RESULT)}" : ""));
             }
             else if (In(1162) is byte[] productCode)
             {
@@ -515,10 +523,7 @@ namespace Atol.Drivers10.Fptr
             Add(isSale ? "shiftSales" : "shiftReturns", total);
             ReceiptLine("ИТОГ: " + Money(total));
             var lines = Get("receiptLines").Split('\u0001');
-            foreach (var key in new[] { "receiptType", "receiptTotal", "receiptPaid", "receiptCash", "receiptLines" })
-            {
-                state.Remove(key);
-            }
+            ClearReceipt();
             Document("КАССОВЫЙ ЧЕК", lines);
             return 0;
         });
@@ -526,10 +531,7 @@ namespace Atol.Drivers10.Fptr
         public int cancelReceipt() => Run(() =>
         {
             if (!ReceiptOpen) return Fail(61);
-            foreach (var key in new[] { "receiptType", "receiptTotal", "receiptPaid", "receiptCash", "receiptLines" })
-            {
-                state.Remove(key);
-            }
+            ClearReceipt();
             Print(new[] { "==== ЧЕК АННУЛИРОВАН ====", "" });
             return 0;
         });
@@ -587,7 +589,7 @@ namespace Atol.Drivers10.Fptr
         /// <summary>For FFD below 1.2: gives the product code (tag 1162) of a GS1 code.</summary>
         public int parseMarkingCode() => Run(() =>
         {
-            string code = In(MARKING_CODE) is byte[] bytes ? Encoding.UTF8.GetString(bytes) : InString(MARKING_CODE);
+            string code = InCode();
             if (!IsGs1(code)) return Fail(62);
             output[1162] = Encoding.UTF8.GetBytes(code.Substring(2, 14) + code.Substring(18).Split('\u001d')[0]);
             return 0;

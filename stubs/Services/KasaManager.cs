@@ -34,7 +34,8 @@ static class KasaManager
             var body = request.ContentLength > 0 ? await Body(request) : new JsonObject();
             lock (gate)
             {
-                if (!request.Headers.Authorization.ToString().StartsWith("Bearer ") || request.Headers.Authorization.ToString().Length <= 7)
+                string authorization = request.Headers.Authorization.ToString();
+                if (!authorization.StartsWith("Bearer ") || authorization.Length <= 7)
                     return Refuse(401, "Не авторизовано");
                 return work(body);
             }

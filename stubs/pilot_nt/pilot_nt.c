@@ -190,13 +190,19 @@ int _card_authorize13(const char *track2, struct auth_answer13 *answer)
     return OK;
 }
 
+/* The batch's totals, with a closing line. */
+static void batch_text(char *body, size_t size, const char *tail)
+{
+    long purchases = batch_total(PURCHASE, NULL), refunds = batch_total(REFUND, NULL);
+    snprintf(body, size, "Оплаты: %ld.%02ld руб\nВозвраты: %ld.%02ld руб%s",
+             purchases / 100, purchases % 100, refunds / 100, refunds % 100, tail);
+}
+
 /* The day close: totals of the batch on the slip, and a new batch. */
 int _close_day(struct auth_answer *ans)
 {
     char body[256];
-    long purchases = batch_total(PURCHASE, NULL), refunds = batch_total(REFUND, NULL);
-    snprintf(body, sizeof body, "Оплаты: %ld.%02ld руб\nВозвраты: %ld.%02ld руб\nИТОГИ СОВПАЛИ",
-             purchases / 100, purchases % 100, refunds / 100, refunds % 100);
+    batch_text(body, sizeof body, "\nИТОГИ СОВПАЛИ");
     remove(operations_path());
     ans->cheque = slip("СВЕРКА ИТОГОВ", body);
     snprintf(ans->result_code, sizeof ans->result_code, "00");
@@ -206,8 +212,7 @@ int _close_day(struct auth_answer *ans)
 char *_get_statistics(struct auth_answer *ans)
 {
     char body[256];
-    long purchases = batch_total(PURCHASE, NULL), refunds = batch_total(REFUND, NULL);
-    snprintf(body, sizeof body, "Оплаты: %ld.%02ld руб\nВозвраты: %ld.%02ld руб", purchases / 100, purchases % 100, refunds / 100, refunds % 100);
+    batch_text(body, sizeof body, "");
     ans->cheque = slip("КОНТРОЛЬНАЯ ЛЕНТА", body);
     return ans->cheque;
 }
