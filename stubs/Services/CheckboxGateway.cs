@@ -18,7 +18,6 @@ static class CheckboxGateway
         var gate = new object();
         var tokens = new HashSet<string>();
         var prepayments = new Dictionary<string, Prepayment>();
-        var receipts = new Dictionary<string, string>();
         bool shiftOpen = false;
         int shiftNumber = 0, documentNumber = 0;
         decimal cash = 0, sales = 0, returns = 0, cashIn = 0, cashOut = 0;
@@ -40,16 +39,14 @@ static class CheckboxGateway
 
         int Width(HttpRequest request) => request.Query["w"] == "57" ? 32 : 42;
 
-        // A fiscal document: numbered, kept for its tax link, and given back as receipt text.
+        // A fiscal document: numbered and given back as receipt text.
         (string code, string text) Fiscal(string title, List<string> lines, int width)
         {
             string code = (++documentNumber).ToString("D10");
             lines.Insert(0, title.PadLeft((width + title.Length) / 2));
             lines.Add(Line("ФН чека", code, width));
             lines.Add(Line("Зміна №" + shiftNumber, Now(), width));
-            string text = string.Join("\n", lines);
-            receipts[code] = text;
-            return (code, text);
+            return (code, string.Join("\n", lines));
         }
 
         // Every call but "token" carries the token issued to this licence key.
@@ -181,11 +178,6 @@ static class CheckboxGateway
             }, width);
             return Reply(true, "", text, relationId, code);
         }));
-
-        app.MapGet("/check/{code}", (string code) =>
-        {
-            lock (gate) return receipts.TryGetValue(code, out var text) ? Results.Text(text) : Results.NotFound();
-        });
 
         return app;
     }

@@ -20,9 +20,9 @@ string Option(string name, string fallback = null) =>
 
 var services = new List<WebApplication>
 {
-    CheckboxGateway.Build(Option("checkbox-url", "http://127.0.0.1:9100"), Option("checkbox-login"), Option("checkbox-password"), Option("checkbox-licence-key")),
+    CheckboxGateway.Build("http://127.0.0.1:9100", Option("checkbox-login"), Option("checkbox-password"), Option("checkbox-licence-key")),
     KasaManager.Build("http://127.0.0.1:9200"),
-    Webkassa.Build(Option("webkassa-url", "http://127.0.0.1:9300"), Option("webkassa-login"), Option("webkassa-password"), Option("webkassa-cashbox")),
+    Webkassa.Build("http://127.0.0.1:9300", Option("webkassa-login"), Option("webkassa-password"), Option("webkassa-cashbox")),
     NewCas.Build("http://localhost:4445"),
     AlfaTerminal.Build("http://127.0.0.1:40101"),
     MertechDisplay.Build("http://localhost:1234"),

@@ -139,13 +139,6 @@ int _GetTerminalID(char *terminal_id)
     return 1;
 }
 
-int _ReadTrack2(char *track2)
-{
-    int answer = customer_answer();
-    if (answer == OK) strcpy(track2, "4276000000001234=29122011000000000000");
-    return answer;
-}
-
 int _card_authorize13(const char *track2, struct auth_answer13 *answer)
 {
     struct auth_answer *ans = &answer->ans;

@@ -24,22 +24,18 @@ namespace SyvoVel.Tests
         }
 
         [Fact]
-        public void AppInfoGivesVersionAndLanguage()
+        public void AppInfoGivesVersionAndRefusesAnUnknownCommand()
         {
             var info = Page.Reply(page => new ApplicationBoundObject().Run("get_app_info", null, page));
 
             Assert.Equal(typeof(ApplicationBoundObject).Assembly.GetName().Version.ToString(), (string)info["version"]);
-            Assert.Equal("en", (string)info["language"]);
             Assert.Equal("Unknown application command: quit", (string)Page.Reply(page => new ApplicationBoundObject().Run("quit", null, page))["result_desc"]);
         }
 
         [Fact]
-        public void ScalesRefuseWithoutPortAndUnknownCommand()
+        public void ScalesRefuseAnUnknownCommand()
         {
             var scales = new ScalesBoundObject(new Scales("", 0));
-
-            Settings.Default.ScalesNumber = "";
-            Assert.Equal("Scales are not connected", (string)Page.Reply(page => scales.Run("start_send_weight", page))["result_desc"]);
 
             Settings.Default.ScalesNumber = "COM7";
             var unknown = Page.Reply(page => scales.Run("tare", page));

@@ -55,18 +55,6 @@ namespace SyvoVel.Tests
         }
 
         [Fact]
-        public void CheckboxPostsPrepaymentOnlyWhenOrdersDoNotCoverTheSum()
-        {
-            var bound = Connect(new CheckboxUA("", Standins.LicenceKey));
-            Run(bound, "open_shift", "{}");
-
-            // A sale whose orders cover its sum goes to "doc", which gives no relation id.
-            var paid = Run(bound, "sale_doc", Standins.Sample("sale.json"));
-            Assert.True((bool)paid["status"], (string)paid["result_desc"]);
-            Assert.Equal(JTokenType.Null, paid["check_info"]["relation_id"].Type);
-        }
-
-        [Fact]
         public void CheckboxRefusesWrongPasswordAndClosedShift()
         {
             var checkout = new CheckboxUA("", Standins.LicenceKey);

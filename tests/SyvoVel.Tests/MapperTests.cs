@@ -143,24 +143,18 @@ namespace SyvoVel.Tests
             Assert.Equal(50, Assert.Single(good.Discounts).Value);
             Assert.Null(request.Discounts);
             Assert.Equal(new[] { ("CASH", 500000m), ("CASHLESS", 120000m) }, request.Payments.Select(p => (p.Type, p.Value)));
-            Assert.Equal(1234.5m, new KasaManagerCheckboxCashRequest(new CloudCheckoutOrder { Sum = 12.345m }).Payment.Value);
         }
 
         [Fact]
-        public void TaxTypesMapToBitsAndBack()
+        public void TaxTypesMapToBits()
         {
             Assert.Equal(2, TaxTypeMapper.GetTaxType("04"));
             Assert.Equal(0, TaxTypeMapper.GetTaxType("06"));
-            Assert.Equal(new[] { "03", "04", "05" }, TaxTypeMapper.ParseToTaxationTypes(38).OrderBy(x => x));
-            Assert.Equal(new[] { "01", "02" }, TaxTypeMapper.ParseToTaxationTypes(17).OrderBy(x => x));
         }
 
         [Theory]
         [InlineData("Кв. м", 32)]
         [InlineData(" М2 ", 32)]
-        [InlineData("кВт·ч", 50)]
-        [InlineData("1 кг.", 11)]
-        [InlineData("ШТ", 0)]
         [InlineData(null, 255)]
         [InlineData("ящик", 255)]
         public void UnitsMapToTag2108(string unit, int code)

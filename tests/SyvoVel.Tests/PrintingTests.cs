@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using MilaTor.BoundObjects;
 using MilaTor.Properties;
+using Newtonsoft.Json.Linq;
 using SyvoVel.Integrations.CloudCheckout;
 using SyvoVel.Integrations.CloudCheckout.CheckboxUA;
 using Xunit;
@@ -36,17 +37,22 @@ namespace SyvoVel.Tests
             Settings.Default.ReceiptPrinterName = ReceiptPrinter.PrinterName = "";
         }
 
+        private static string Output(string file, string arguments)
+        {
+            var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            string text = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return text;
+        }
+
+        // The PDF is read once the printer has no job left, that is when cups-pdf has written it whole.
         private static string PrintedText()
         {
-            for (int i = 0; i < 150; i++, Thread.Sleep(200))
+            for (int i = 0; i < 600; i++, Thread.Sleep(200))
             {
                 var pdf = Directory.Exists(PdfFolder) ? Directory.GetFiles(PdfFolder, "*.pdf").FirstOrDefault() : null;
-                if (pdf == null || new FileInfo(pdf).Length == 0) continue;
-                Thread.Sleep(500);
-                var process = Process.Start(new ProcessStartInfo("pdftotext", $"\"{pdf}\" -") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-                string text = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return text;
+                if (pdf == null || new FileInfo(pdf).Length == 0 || Output("lpstat", "-o Receipt").Trim() != "") continue;
+                return Output("pdftotext", $"\"{pdf}\" -");
             }
             return null;
         }
@@ -76,6 +82,8 @@ namespace SyvoVel.Tests
             var sale = Page.Reply(page => bound.Run("sale_doc", Standins.Sample("sale.json"), page));
 
             Assert.True((bool)sale["status"], (string)sale["result_desc"]);
+            // A sale whose orders cover its sum goes to "doc", which gives no relation id.
+            Assert.Equal(JTokenType.Null, sale["check_info"]["relation_id"].Type);
             string text = PrintedText();
             Assert.Contains("Bread", text);
             Assert.Contains("1.0 x 120.00", text);
