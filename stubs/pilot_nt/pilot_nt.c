@@ -6,7 +6,8 @@
  * slip in memory that GlobalFree releases.
  *
  * The customer at the pinpad is played by the environment variable PILOT_STANDIN_CUSTOMER:
- * unset - pays; "cancel" - presses cancel (2000); "absent" - presents no card (2002). Approved
+ * unset - pays; "cancel" - presses cancel (2000); "absent" - presents no card (2002). With
+ * PILOT_STANDIN_NO_SLIP set, an approved operation gives no slip (a pinpad that prints its own). Approved
  * operations (for refunds by RRN and the day close) are kept in $PILOT_STANDIN_DIR/operations, else
  * in /tmp/pilot-standin.
  */
@@ -179,7 +180,7 @@ int _card_authorize13(const char *track2, struct auth_answer13 *answer)
     record(ans->transaction_type, ans->amount, answer->rrn, origin);
     snprintf(body, sizeof body, "Карта: %s\nСумма: %d.%02d руб\nКод авторизации: %s\nRRN: %s\nОДОБРЕНО",
              answer->card_id, ans->amount / 100, ans->amount % 100, answer->auth_code, answer->rrn);
-    ans->cheque = slip(ans->transaction_type == REFUND ? "ВОЗВРАТ" : "ОПЛАТА", body);
+    ans->cheque = getenv("PILOT_STANDIN_NO_SLIP") ? NULL : slip(ans->transaction_type == REFUND ? "ВОЗВРАТ" : "ОПЛАТА", body);
     return OK;
 }
 

@@ -1,5 +1,7 @@
 using MilaTor.BoundObjects;
 using MilaTor.Properties;
+using System.Threading.Tasks;
+using SyvoVel.CSDebug;
 using SyvoVel.Integrations.Scales;
 using Xunit;
 
@@ -21,6 +23,12 @@ namespace SyvoVel.Tests
             Assert.Equal("Scales are not connected", (string)Page.Reply(page => kkmWin.Run("scales", "start_send_weight", null, page))["result_desc"]);
             Assert.Equal("en", (string)Page.Reply(page => kkmWin.Run("app", "get_app_info", null, page))["language"]);
             Assert.Null(Page.Reply(page => kkmWin.Run("printer", "print_receipt", "{}", page), seconds: 2));
+        }
+
+        [Fact]
+        public void LogTakesLinesFromSeveralThreadsAtOnce()
+        {
+            Parallel.For(0, 400, i => Log.WriteLine(LogType.Info, "line " + i));
         }
 
         [Fact]

@@ -74,11 +74,15 @@ namespace SyvoVel.Tests
         {
             var bound = Connect(new KasaManagerCheckboxUA());
             Run(bound, "open_shift", "{}");
+            var again = Run(bound, "open_shift", "{}");
+            Assert.Equal((false, "Зміну вже відкрито"), ((bool)again["status"], (string)again["result_desc"]));
 
             var sale = Run(bound, "sale_doc", Standins.Sample("sale.json"));
 
             Assert.True((bool)sale["status"], (string)sale["result_desc"]);
             Assert.False(string.IsNullOrEmpty((string)sale["check_info"]["relation_id"]));
+            Assert.True((bool)Run(bound, "close_shift", "{}")["status"]);
+            Assert.Equal("Зміну не відкрито", (string)Run(bound, "close_shift", "{}")["result_desc"]);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -53,6 +54,12 @@ namespace SyvoVel.Tests
             Assert.Contains("Сыр  0.75 x 400.00 = 300.00  НДС тип 2  ППР 1", journal);
             Assert.Contains("Доставка  1 x 200.00 = 200.00  НДС тип 6  ППР 4", journal);
             Assert.Contains("Оплата (безналичными): 400.00\nОплата (наличными): 400.00\nИТОГ: 800.00", journal.Replace("\r", ""));
+
+            // Cash over the total is the device's change, not one more payment.
+            var doc = Sample<CSDocument>("atol_sale.json");
+            doc.Orders[0].Sum = 500;
+            Assert.Equal(0, printer.PrintSaleDoc(doc));
+            Assert.EndsWith("Оплата (наличными): 500.00\nИТОГ: 800.00", Journal.Replace("\r", "").TrimEnd());
         }
 
         [Fact]
@@ -80,22 +87,30 @@ namespace SyvoVel.Tests
             Assert.Contains("Возвраты: 150.00\nВнесения: 1000.00\nВыплаты: 0.00\nНаличных в кассе: 850.00", Journal.Replace("\r", ""));
         }
 
+        private static CSDocument ThreePositions() => new CSDocument
+        {
+            Sum = 1000,
+            Products = Enumerable.Range(0, 3).Select(i => new CSProductToDoc { Sum = 333.33m, Taxes = new[] { new CSTax { Rate = 20 } } }).ToArray(),
+            Orders = new[] { new CSOrder { Sum = 1000 } }
+        };
+
         [Fact]
         public void LoanPaymentReplacesTheOrderAndScalesThePositions()
         {
-            var doc = new CSDocument
-            {
-                Sum = 1000,
-                Products = Enumerable.Range(0, 3).Select(i => new CSProductToDoc { Sum = 333.33m, Taxes = new[] { new CSTax { Rate = 20 } } }).ToArray(),
-                Orders = new[] { new CSOrder { Sum = 1000 } }
-            };
+            var doc = ThreePositions();
             var order = new CSOrder { Sum = 300, IsCash = true };
 
             printer.ReplaceLoanPaymentOrder(doc, order);
 
-            Assert.Equal(new[] { 100.009m, 99.999m, 99.999m }, doc.Products.Select(p => p.Sum));
+            Assert.Equal(new[] { 100.00m, 100.00m, 100.00m }, doc.Products.Select(p => p.Sum));
             Assert.All(doc.Products, p => Assert.Null(p.Taxes));
             Assert.Same(order, Assert.Single(doc.Orders));
+
+            // Shtrih-M scales the same way; its driver isn't needed for this.
+            var shtrih = (PrinterShtrihM)FormatterServices.GetUninitializedObject(typeof(PrinterShtrihM));
+            doc = ThreePositions();
+            shtrih.ReplaceLoanPaymentOrder(doc, new CSOrder { Sum = 500 });
+            Assert.Equal(new[] { 166.66m, 166.67m, 166.67m }, doc.Products.Select(p => p.Sum));
 
             printer.PrintOpenShift(Sample<CSDataShiftOpen>("atol_shift.json"));
             Assert.Equal(0, printer.PrintLoanPaymentDoc(Sample<CSLoanPaymentDoc>("atol_loan_payment.json")));
@@ -121,11 +136,12 @@ namespace SyvoVel.Tests
         }
 
         [Fact]
-        public void CashOutNeedsCashInTheDrawer()
+        public void CashInNeedsAnOpenShiftAndCashOutCashInTheDrawer()
         {
+            Assert.Equal(73, printer.PrintCashIncome(Sample<CSOrder>("atol_cash_income.json")));
             printer.PrintOpenShift(Sample<CSDataShiftOpen>("atol_shift.json"));
 
-            Assert.Equal(0, printer.PrintCashOutcome(Sample<CSOrder>("atol_cash_outcome.json")));
+            Assert.Equal(80, printer.PrintCashOutcome(Sample<CSOrder>("atol_cash_outcome.json")));
             Assert.DoesNotContain("ВЫПЛАТА", Journal);
 
             printer.PrintCashIncome(Sample<CSOrder>("atol_cash_income.json"));

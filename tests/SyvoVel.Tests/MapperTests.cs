@@ -54,6 +54,15 @@ namespace SyvoVel.Tests
         }
 
         [Fact]
+        public void CheckboxLoanPaymentInCashSendsItsOwnSum()
+        {
+            var loan = new LoanPaymentDoc { Order = Sale().Orders[0], Sale = Sale() };
+            loan.Order.Sum = 200;
+
+            Assert.Equal(200, CheckboxMapper.MapToCheckboxLoanPaymentRequest(loan, "token", "key", "R-1").Order.Sum);
+        }
+
+        [Fact]
         public void CheckboxChangeIsNeverNegative()
         {
             var sale = Sale();
@@ -109,12 +118,16 @@ namespace SyvoVel.Tests
         [Fact]
         public void NewCasReturnQuotesSourceReceipt()
         {
-            var document = NewCasMapper.MapToNewCasDocument(Sale("return_sales"), true);
+            var sale = Sale("return_sales");
+            sale.Products[0].Product.Type = "Inventory";
+            var document = NewCasMapper.MapToNewCasDocument(sale, true);
 
             Assert.Equal((int)NewCasDTO.RecType.ReturnIncome, document.RecType);
             Assert.Equal(("FM1", "FD9"), (document.SourceFMNumber, document.SourceFDNumber));
-            var good = Assert.Single(document.Goods);
+            Assert.Equal(2, document.Goods.Count);
+            var good = document.Goods[0];
             Assert.Equal((20m, 0m, (int)NewCasDTO.CalcType.Good), (good.VatRate.Value, good.StRate.Value, good.CalcType.Value));
+            Assert.Equal(("Delivery", (int)NewCasDTO.CalcType.Service), (document.Goods[1].ItemName, document.Goods[1].CalcType.Value));
             Assert.Equal(new[] { (0, "Наличными", true), (1, "Pos 1", false) },
                 document.PayItems.Select(p => (p.PayType, p.Title, p.Paid.Value)));
         }
@@ -140,7 +153,7 @@ namespace SyvoVel.Tests
             var good = Assert.Single(request.Goods);
             Assert.Equal((150000m, 1500m, true), (good.Price, good.Quantity, good.IsReturn));
             Assert.Equal(new[] { "0104600000000000215abc" }, good.ExciseBarcodes);
-            Assert.Equal(50, Assert.Single(good.Discounts).Value);
+            Assert.Equal(5000, Assert.Single(good.Discounts).Value);
             Assert.Null(request.Discounts);
             Assert.Equal(new[] { ("CASH", 500000m), ("CASHLESS", 120000m) }, request.Payments.Select(p => (p.Type, p.Value)));
         }

@@ -52,6 +52,12 @@ namespace SyvoVel.Tests
             Assert.EndsWith("ОДОБРЕНО", slip);
             Assert.DoesNotContain("копия кассира", slip);
             Assert.Equal("", sber.GetCheck());
+
+            Environment.SetEnvironmentVariable("PILOT_STANDIN_NO_SLIP", "1");
+            Assert.Equal(0, sber.Payment(new TerminalRequest { Sum = 10 }).Result);
+            Environment.SetEnvironmentVariable("PILOT_STANDIN_NO_SLIP", null);
+            Assert.Matches("^[0-9]{12}$", sber.GetRRN());
+            Assert.Equal("", sber.GetCheck());
         }
 
         [Fact]

@@ -25,8 +25,7 @@ namespace SyvoVel.Integrations.Application
         private HttpClient GetTspiotHttpClient()
         {
             ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, sslPolicyErrors) =>
-                sslPolicyErrors == SslPolicyErrors.None
-                || (sender is HttpWebRequest request && string.Equals(request.RequestUri.Host, TspiotHost, StringComparison.OrdinalIgnoreCase));
+                sslPolicyErrors == SslPolicyErrors.None;
 
             var client = new HttpClient()
             {
@@ -72,11 +71,11 @@ namespace SyvoVel.Integrations.Application
             {
                 var httpClient = GetTspiotHttpClient();
 
-                var kkmSettings = JsonConvert.DeserializeObject<TspiotKktSettings>(await (await httpClient.GetAsync("api/v1/dkktList")).Content.ReadAsStringAsync());
+                var kkmSettings = JsonConvert.DeserializeObject<TspiotKktSettings>(await (await httpClient.GetAsync("api/v1/dkktList")).EnsureSuccessStatusCode().Content.ReadAsStringAsync());
                 if (kkmSettings.Kkt != null)
                 {
                     var connectionSettings =
-                        JsonConvert.DeserializeObject<TspiotConnectionSettings>(await (await httpClient.GetAsync("api/v1/settings/lm/" + kkmSettings.Kkt.First().KktSerial)).Content.ReadAsStringAsync());
+                        JsonConvert.DeserializeObject<TspiotConnectionSettings>(await (await httpClient.GetAsync("api/v1/settings/lm/" + kkmSettings.Kkt.First().KktSerial)).EnsureSuccessStatusCode().Content.ReadAsStringAsync());
                     var login = connectionSettings.Login;
                     var password = connectionSettings.Password;
 

@@ -200,6 +200,9 @@ namespace SyvoVel.Integrations.CloudCheckout
                 index = 0;
             };
 
+            // The fonts and images of the printed items are released once the job is done.
+            printDocument.EndPrint += (sender, e) => items?.ForEach(item => { item.Font?.Dispose(); item.Image?.Dispose(); });
+
             printDocument.PrintPage += (sender, e) => {
                 if (items == null)
                 {
@@ -280,7 +283,9 @@ namespace SyvoVel.Integrations.CloudCheckout
             while (textSize.Width > maxWidth && currentSize > 5)
             {
                 currentSize -= 0.5f;
-                font = new Font(font.FontFamily, currentSize, font.Style);
+                Font smallerFont = new Font(font.FontFamily, currentSize, font.Style);
+                font.Dispose();
+                font = smallerFont;
                 textSize = g.MeasureString(text, font);
             }
             // Growth stops at the first size that would overflow, so the result never exceeds
@@ -292,11 +297,13 @@ namespace SyvoVel.Integrations.CloudCheckout
                 var testSize = g.MeasureString(text, testFont);
                 if (testSize.Width <= maxWidth)
                 {
+                    font.Dispose();
                     font = testFont;
                     textSize = testSize;
                 }
                 else
                 {
+                    testFont.Dispose();
                     break;
                 }
             }
@@ -329,17 +336,16 @@ namespace SyvoVel.Integrations.CloudCheckout
             {
                 data = data.Split(',')[1];
             }
-            // Image.FromStream normally needs its stream to stay open while the image is in use,
-            // and this stream is disposed on return.
-            using (var ms = new MemoryStream(Convert.FromBase64String(data)))
-            {
-                return Image.FromStream(ms);
-            }
+            // Image.FromStream needs its stream to stay open while the image is in use, so the
+            // stream is left to the image.
+            var ms = new MemoryStream(Convert.FromBase64String(data));
+            return Image.FromStream(ms);
         }
 
         private static Image ResizeImage(Image originalImage, int newWidth)
         {
             // Keeps the aspect ratio. For example, 300×150 scaled to width 200 gives height 100.
+            // The original is disposed once it is drawn into the copy.
             var newHeight = (int)Math.Round((originalImage.Height / ((double)originalImage.Width)) * newWidth);
 
             Bitmap res = new Bitmap(newWidth, newHeight);
@@ -350,6 +356,7 @@ namespace SyvoVel.Integrations.CloudCheckout
                 g.PixelOffsetMode = PixelOffsetMode.HighQuality;
                 g.DrawImage(originalImage, 0, 0, newWidth, newHeight);
             }
+            originalImage.Dispose();
             return res;
         }
     }

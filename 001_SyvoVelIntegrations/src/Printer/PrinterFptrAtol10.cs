@@ -133,10 +133,12 @@ namespace SyvoVel.Integrations.Printer
             }
 
             fptr.setParam(65622, 9);
-            fptr.fnQueryData();
+            if (fptr.fnQueryData() != FptrConstants.LIBFPTR_OK)
+            {
+                return Array.Empty<string>();
+            }
 
-            // The driver's value for tag 1062 is turned into names by TaxTypeMapper. A failed
-            // fnQueryData is not checked here.
+            // The driver's value for tag 1062 is turned into names by TaxTypeMapper.
             return TaxTypeMapper.ParseToTaxationTypes(fptr.getParamInt(1062)); //- Registration Tlv Tag
         }
 
@@ -231,8 +233,7 @@ namespace SyvoVel.Integrations.Printer
 
             fptr.setParam(65613, (double)Math.Abs(order.Sum)); //- Сумма внесения/сумма выплаты
 
-            // Every failure path ends in returning 0x00, so callers cannot tell a failed deposit
-            // from a successful one.
+            // A failure that no retry below clears returns its error code.
             if (fptr.cashIncome() != 0x00)
             {
                 int errorCode = fptr.errorCode();
@@ -253,7 +254,7 @@ namespace SyvoVel.Integrations.Printer
                         return PrintCashIncome(order);
                     }
                 }
-                fptr.resetError();
+                return errorCode;
             }
 
             return 0x00;
@@ -272,8 +273,7 @@ namespace SyvoVel.Integrations.Printer
 
             fptr.setParam(65613, (double)Math.Abs(order.Sum)); //- Сумма внесения/сумма выплаты
 
-            // The same retry rules as PrintCashIncome apply. Code 80 is also reset, and the method
-            // still returns 0x00.
+            // The same retry rules as PrintCashIncome apply.
             if (fptr.cashOutcome() != 0x00)
             {
                 int errorCode = fptr.errorCode();
@@ -292,11 +292,8 @@ namespace SyvoVel.Integrations.Printer
                         return PrintCashOutcome(order);
                     }
                 }
-                else if (errorCode == 80) //- Невозможно выполнить команду в текущем состоянии (нет денег в денежном ящике для выплаты)
-                {
-                    fptr.resetError();
-                }
-                fptr.resetError();
+                // Code 80 - невозможно выполнить команду в текущем состоянии (нет денег в денежном ящике для выплаты)
+                return errorCode;
             }
 
             return 0x00;
@@ -354,11 +351,10 @@ namespace SyvoVel.Integrations.Printer
                 return 0x00;
             }
 
-            // If the report left the document open, the current driver error code is returned
-            // without a cancel.
+            // If the report left the document open, -1 is returned without a cancel.
             if (!fptr.getParamBool(65644)) //- Документ СЕЙЧАС закрыт?
             {
-                return fptr.errorCode();
+                return -1;
             }
 
             if (!fptr.getParamBool(65709)) //- Документ закрылся по причине "больше на ленте не помещается - нужна просьба продолжить печать"
@@ -439,7 +435,7 @@ namespace SyvoVel.Integrations.Printer
             if (!fptr.getParamBool(65644))
             {
                 //- Документ СЕЙЧАС закрыт?
-                return fptr.errorCode();
+                return -1;
             }
 
             if (!fptr.getParamBool(65709))
@@ -915,25 +911,25 @@ namespace SyvoVel.Integrations.Printer
         {
             // Each position is scaled by the share of the document this payment covers. For
             // example, a payment of 300 against a document sum of 1000 gives a factor of 0.3, so a
-            // position of 333.33 becomes 99.999. A document sum of zero makes this decimal
-            // division throw.
+            // position of 333.33 becomes 100.00 (99.999 rounded to kopecks). A document sum of zero
+            // makes this decimal division throw.
             var factor = order.Sum / doc.Sum;
             decimal productsSum = 0m;
 
             //- Перестроение стоимости каждой позиции
             foreach (var position in doc.Products)
             {
-                // Sums are rounded to 4 places here, not 2. Sub-kopeck remainders survive into
-                // productsSum and are rounded to kopecks later, during registration.
-                position.Sum = Math.Abs(Math.Round(position.Sum * factor, 4, MidpointRounding.AwayFromZero));
+                // Sums are rounded to kopecks, as registration rounds them, so productsSum is what
+                // the device will total.
+                position.Sum = Math.Abs(Math.Round(position.Sum * factor, 2, MidpointRounding.AwayFromZero));
                 // Clearing Taxes makes GetTaxType fall back to type 6 for every position of this
                 // receipt.
                 position.Taxes = null;
                 productsSum += position.Sum;
             }
 
-            // Continuing the example: three positions of 99.999 give 299.997, so diff is 0.003 and
-            // amount is 0.3. The loop then runs once and adds one kopeck to the first position.
+            // Continuing the example: three positions of 100.00 give 300.00, so diff is 0 and no
+            // kopeck is moved. A diff of 0.02 adds one kopeck to each of the first two positions.
             decimal diff = order.Sum - productsSum;
             if (diff > 0)
             {
@@ -1003,12 +999,11 @@ namespace SyvoVel.Integrations.Printer
         /// <returns>Код завершения команды</returns>
         public int LoadSettings(string settings)
         {
-            // Blank settings are not passed to the driver and yield -1. For any other string, OK
-            // is returned without checking what setSettings reports.
+            // Blank settings are not passed to the driver and yield -1. For any other string, the
+            // driver's result is returned.
             if (!string.IsNullOrWhiteSpace(settings))
             {
-                fptr.setSettings(settings);
-                return FptrConstants.LIBFPTR_OK;
+                return fptr.setSettings(settings);
             }
 
             return -1;
@@ -2001,19 +1996,8 @@ namespace SyvoVel.Integrations.Printer
                         return fptr.errorCode(); //- Возврат ошибки печати
                     }
 
-                    // Проверка расчитанной сдачи, далее регистрация сдачи
-                    var change = fptr.getParamDouble(65566);
-                    // A positive change is registered again as a further cash payment of that
-                    // amount.
-                    if (change > 0)
-                    {
-                        fptr.setParam(65564, 0);
-                        fptr.setParam(65565, change);
-                        if (fptr.payment() != 0x00)
-                        {
-                            return fptr.errorCode(); //- Возврат ошибки печати
-                        }
-                    }
+                    // Cash over the receipt total is given back as change by the device itself
+                    // (65566); it is not a payment.
                 }
             }
 
@@ -2069,7 +2053,7 @@ namespace SyvoVel.Integrations.Printer
             }
 
             // The empty separator lines are optional. Their errors are reset, while a failure on
-            // the text itself aborts.
+            // the text itself closes the document and returns its error.
             if (fptr.printText() != FptrConstants.LIBFPTR_OK) //- Пустая строка отделяющая нефискальную часть чека от фискализированной
             {
                 fptr.resetError();
@@ -2080,7 +2064,9 @@ namespace SyvoVel.Integrations.Printer
 
             if (fptr.printText() != FptrConstants.LIBFPTR_OK)
             {
-                return fptr.errorCode();
+                int errorCode = fptr.errorCode();
+                fptr.endNonfiscalDocument();
+                return errorCode;
             }
 
             if (fptr.printText() != FptrConstants.LIBFPTR_OK) //- Пустая строка по завершению печати

@@ -75,13 +75,12 @@ namespace SyvoVel.Integrations.Printer
         }
 
         /// <summary>
-        /// Failure paths in this class report this code, refreshed by GetShortECRStatus, rather
-        /// than the code of the call that failed.
+        /// Failure paths in this class report this code: the driver's result of the call that
+        /// failed.
         /// </summary>
         public int GetResultCode()
         {
-            drvfr.GetShortECRStatus();
-            return drvfr.EKLZResultCode;
+            return drvfr.ResultCode;
         }
 
         public string GetResultDescription()
@@ -1311,12 +1310,11 @@ namespace SyvoVel.Integrations.Printer
         {
             var totalCurrentPaymentsAmount = 0.00m;
             // Example: order 50.00 against a document sum of 200.00 gives a ratio of 0.25, so a
-            // 100.01 position becomes 25.0025. Sums keep four decimals here and are rounded to two
-            // only at registration.
+            // 100.01 position becomes 25.00 (25.0025 rounded to cents, as registration rounds it).
             var paymentRatio = order.Sum / doc.Sum;
             foreach (var position in doc.Products)
             {
-                position.Sum = Math.Abs(Math.Round((position.Sum * paymentRatio), 4, MidpointRounding.AwayFromZero));
+                position.Sum = Math.Abs(Math.Round((position.Sum * paymentRatio), 2, MidpointRounding.AwayFromZero));
                 position.Taxes = null;
                 totalCurrentPaymentsAmount += position.Sum;
             }
@@ -1327,8 +1325,7 @@ namespace SyvoVel.Integrations.Printer
             if (difPay > 0.0m)
             {
                 var sch25 = difPay / 0.01m;
-                // The loop runs while i is below difPay / 0.01. Any positive remainder, even a
-                // fraction of a cent, therefore adds at least one whole cent.
+                // The loop runs while i is below difPay / 0.01, a whole number of cents.
                 for (var i = 0; i < sch25; i++)
                 {
                     doc.Products[i % doc.Products.Length].Sum += 0.01m;

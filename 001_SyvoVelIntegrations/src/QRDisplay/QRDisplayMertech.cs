@@ -97,6 +97,7 @@ namespace SyvoVel.Integrations.QRDisplay
             }
             else
             {
+                this.ResultDescription = Strings.Result_Error;
                 return statusCode;
             }
         }

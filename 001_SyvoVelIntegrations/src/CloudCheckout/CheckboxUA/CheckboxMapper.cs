@@ -58,16 +58,19 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
         }
 
         /// <summary>
-        /// The loan payment's order is mapped against its parent Sale, so Register, Shift and the
-        /// cash total come from the sale.
+        /// The loan payment's order is mapped against its parent Sale, so Register and Shift come
+        /// from the sale; its Sum is the payment's own, cash or not.
         /// </summary>
         public static CheckboxDTO.CheckboxLoanPaymentRequest MapToCheckboxLoanPaymentRequest(LoanPaymentDoc source, string token, string licenseKey, string loanPaymentId)
         {
+            var order = MapOrder(source.Order, source.Sale);
+            order.Sum = source.Order.Sum;
+
             return new CheckboxDTO.CheckboxLoanPaymentRequest
             {
                 Checkbox = new CheckboxInfo(token, licenseKey),
                 LoadPaymentId = loanPaymentId,
-                Order = MapOrder(source.Order, source.Sale)
+                Order = order
             };
         }
 
@@ -131,7 +134,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
 
         /// <summary>
         /// A cash order's Sum is the root's Accepted amount, not its own Sum; the same rule feeds
-        /// the prepayment check in Sale.
+        /// the prepayment check in Sale. A loan payment sets its own Sum afterwards.
         /// </summary>
         private static CheckboxDTO.OrderDTO MapOrder(Order order, RootObject root)
         {

@@ -22,7 +22,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
                 OperationType = MapDocumentOperationType(source.Type),
                 Positions = source.Products.Where(p => p.Product.Type == "inventory").Select(MapPosition).ToList(),
                 TicketModifiers = null,
-                Payments = source.Orders.Select(o => MapPayment(o, change)).ToList(),
+                Payments = source.Orders.Select((o, i) => MapPayment(o, i == source.Orders.FindIndex(x => x.Cash) ? change : 0)).ToList(),
                 ReturnBasisDetails = isReturn && source.KkmInfo != null ? MapReturnBasisDetails(source.KkmInfo.CheckInfo) : null,
                 Change = change,
                 RoundType = 0,
@@ -67,7 +67,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
 
         /// <summary>
         /// The cash tender grows by the change so payments cover the sum plus what is given back:
-        /// cash 4200 with change 800 sends 5000.
+        /// cash 4200 with change 800 sends 5000. Only the first cash order carries the change.
         /// </summary>
         private static WebkassaPayment MapPayment(Order order, decimal change)
         {

@@ -7,6 +7,7 @@ namespace SyvoVel.CSDebug
     {
         public const string FILE_NAME = "log.txt";
         private static readonly string logPath = GetPath();
+        private static readonly object logLock = new object();
 
         private static string GetPath()
         {
@@ -21,7 +22,8 @@ namespace SyvoVel.CSDebug
         public static void WriteLine(LogType logType, string value)
         {
             string line = string.Format("{0} [{1}] {2}", DateTime.Now, Enum.GetName(typeof(LogType), logType), value);
-            File.AppendAllText(logPath, line + Environment.NewLine);
+            lock (logLock)
+                File.AppendAllText(logPath, line + Environment.NewLine);
         }
 
         public static void ClearLogs()

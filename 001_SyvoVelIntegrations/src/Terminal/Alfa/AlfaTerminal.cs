@@ -69,8 +69,9 @@ namespace SyvoVel.Integrations.Terminal.Alfa
             string responseContent = await httpResponse.Content.ReadAsStringAsync();
             AlfaResponse responseBody = JsonConvert.DeserializeObject<AlfaResponse>(responseContent);
 
-            // Unlike the other operations, the response code is not checked here, so a failed
-            // request shows up as a null reference instead.
+            // A failed request throws with the service's own description, as the other operations do.
+            if (responseBody.Data.ResponseCode != 0)
+                throw new Exception(responseBody.Data.ResponseDescription);
             return responseBody.Data.TerminalInfo.SerialNumber;
         }
 

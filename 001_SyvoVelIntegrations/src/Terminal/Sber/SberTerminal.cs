@@ -35,7 +35,9 @@ namespace SyvoVel.Integrations.Terminal.Sber
         public async Task<string> GetTerminalID()
         {
             var outputTerminalID = new System.Text.StringBuilder();
-            ExecuteExclusive(() => Pilot.GetTerminalID(outputTerminalID));
+            // The library answers 1 on success and 0 on an error.
+            if (ExecuteExclusive(() => Pilot.GetTerminalID(outputTerminalID)) != 1)
+                throw new Exception(string.Format(Strings.Sber_Error, 0));
             return outputTerminalID.ToString();
         }
 
@@ -189,11 +191,12 @@ namespace SyvoVel.Integrations.Terminal.Sber
         }
 
         /// <summary>
-        /// Keeps only the text before the first "~S" and strips "~Q" markers; a null slip throws
-        /// here.
+        /// Keeps only the text before the first "~S" and strips "~Q" markers; no slip gives an
+        /// empty one.
         /// </summary>
         private void SetCheck(string slip)
         {
+            slip = slip ?? string.Empty;
             int num = slip.IndexOf("~S");
             LastCheck = slip.Substring(0, (num == -1) ? slip.Length : num).Replace("~Q", "").TrimEnd();
         }
@@ -214,7 +217,7 @@ namespace SyvoVel.Integrations.Terminal.Sber
 				Pilot.GetStatistics(ref authAnswer);
 				return 0;
 			});
-            Trace.WriteLine(Marshal.PtrToStringAnsi(authAnswer.Cheque));
+            Trace.WriteLine(GlobalFree(authAnswer));
             CheckConnection();
         }
     }

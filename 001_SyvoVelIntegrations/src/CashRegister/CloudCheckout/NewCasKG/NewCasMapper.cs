@@ -16,7 +16,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG
             SourceFMNumber = isReturn ? source.KkmInfo.CheckInfo.SourceFMNumber : null,
             SourceFDNumber = isReturn ? source.KkmInfo.CheckInfo.SourceFDNumber : null,
             Goods = source.Products
-                .Where(p => p.Product.Type == "inventory")  // Фильтруем товары по типу
+                .Where(p => p.Product.Type?.ToLower() == "inventory" || p.Product.Type?.ToLower() == "service")  // Фильтруем товары по типу
                 .Select(p => MapNewCasGood(p))
                 .ToList(),  // Преобразуем коллекцию продуктов
             PayItems = source.Orders.Select(o => MapNewCasPayment(o)).ToList()  // Преобразуем коллекцию заказов

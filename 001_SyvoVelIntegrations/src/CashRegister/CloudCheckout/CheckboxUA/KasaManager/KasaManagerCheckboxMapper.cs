@@ -66,7 +66,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager
             {
                 Type = "DISCOUNT",
                 Mode = "VALUE",
-                Value = wrapper.DiscountSum,
+                Value = Math.Round(wrapper.DiscountSum * 100m), // Перевод в копейки
                 Name = "DISCOUNT",
                 TaxCodes = wrapper.Taxes?.Select(t => (int)t.Rate).ToList() ?? new List<int>()
             };
@@ -78,7 +78,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager
             {
                 Type = "DISCOUNT",
                 Mode = "VALUE",
-                Value = source.DiscountSum,
+                Value = Math.Round(source.DiscountSum * 100m), // Перевод в копейки
                 Name = "DISCOUNT",
                 TaxCodes = source.Taxes?.Select(t => (int)t.Rate).ToList() ?? new List<int>()
             };

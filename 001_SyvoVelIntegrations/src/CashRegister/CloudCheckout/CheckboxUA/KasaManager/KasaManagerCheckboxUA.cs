@@ -79,14 +79,14 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager
         {
             var response = await GetFenrezaHttpClient().PostAsync("shift/open", null);
 
-            return 0;
+            return await CheckResponseStatus(response);
         }
 
         public async Task<int> CloseShift(CloudCheckoutShiftInfo shiftInfo, int receiptSize)
         {
             var response = await GetFenrezaHttpClient().PostAsync("shift/close", null);
 
-            return 0;
+            return await CheckResponseStatus(response);
         }
 
         public async Task<int> CashIncome(CloudCheckoutOrder order)
