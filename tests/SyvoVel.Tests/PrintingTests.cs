@@ -104,7 +104,7 @@ namespace SyvoVel.Tests
             Assert.Equal("No receipt printer is selected", PrintReceipt(Standins.Sample("receipt.json")));
 
             Settings.Default.UseReceiptPrinter = false;
-            Assert.Null(Page.Reply(page => new ReceiptPrinterBoundObject().Run("print_receipt", Standins.Sample("receipt.json"), page), seconds: 2));
+            Assert.Equal("Receipt printer is not used", PrintReceipt(Standins.Sample("receipt.json")));
         }
     }
 }

@@ -22,8 +22,7 @@ namespace MilaTor.BoundObjects
 		{
 			Log.WriteLine(LogType.Info, $"Request receiptPrinter: {nameof(type)} = {type}");
 
-			// When the printer is off, nothing is sent and the page's callback is never called or
-			// disposed.
+			// When the printer is off, the page is told so.
 			if (Settings.Default.UseReceiptPrinter == true)
 			{
 				switch (type)
@@ -43,6 +42,13 @@ namespace MilaTor.BoundObjects
 						}
 						break;
 				}
+			}
+			else
+			{
+				Task.Run(async delegate
+				{
+					await SendResponseAsync(callback, LogType.Error, false, Strings.Hw_ReceiptPrinterNotUsed);
+				});
 			}
 		}
 

@@ -96,13 +96,12 @@ namespace MilaTor.BoundObjects
             if (scales != null)
             {
                 // All handlers send to this one callback, so a later start replaces the page that
-                // receives readings.
+                // receives readings. The handler of an earlier start is removed first.
+                StopSendWeight();
                 this.callback = callback;
                 switch (scales.type)
                 {
                     case ScalesType.CAS_SWN:
-                        // Each start adds another handler without removing the previous one, so
-                        // repeated starts without a stop send each reading more than once.
                         scales.scalesPort.DataReceived += ScalesCasswnDataReceived;
                         break;
                     case ScalesType.Massa_K:
@@ -127,9 +126,9 @@ namespace MilaTor.BoundObjects
                     case ScalesType.Massa_K:
                         scales.scalesPort.DataReceived -= ScalesMassakDataReceived;
                         break;
-                    // The Mertech handler is never unsubscribed here; only its last-value memory
-                    // is reset.
+                    // The Mertech handler's last-value memory is reset as well.
                     case ScalesType.Mertech:
+                        scales.scalesPort.DataReceived -= ScalesMerDataReceived;
                         lastMertechResult = 0;
                         break;
                 }
@@ -178,9 +177,9 @@ namespace MilaTor.BoundObjects
             if (pos != -1)
             {
                 string str1 = str.Substring(0, pos);
-                // Only the six characters just before the last "kg" are parsed; fewer than six
-                // throws ArgumentOutOfRangeException on the serial event thread.
-                str1 = str1.Substring(str1.Length - 6);
+                // Only the six characters just before the last "kg" are parsed, or all of them
+                // when there are fewer.
+                str1 = str1.Substring(Math.Max(0, str1.Length - 6));
                 double fResult;
                 if (double.TryParse(str1, out fResult))
                 {
@@ -209,6 +208,9 @@ namespace MilaTor.BoundObjects
             string str = BitConverter.ToString(buffer).Replace("-",string.Empty);
             if (str.Length > 10)
                 str = str.Substring(str.Length - 10);
+            // A frame too short to hold the weight is not a reading.
+            if (str.Length < 8)
+                return;
 
             // The last ten hex characters (five bytes) are kept, and characters 4..7 hold the
             // weight in grams; dividing by 1000 gives kilograms, so 1000 becomes 1.0.

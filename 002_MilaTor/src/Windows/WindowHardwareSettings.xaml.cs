@@ -74,8 +74,9 @@ namespace MilaTor.Windows
                     string s_DeviceID = i_Inst.GetPropertyValue("PnpDeviceID").ToString();
                     string s_RegPath = "HKEY_LOCAL_MACHINE\\System\\CurrentControlSet\\Enum\\" + s_DeviceID + "\\Device Parameters";
                     // The default "" means a device with no PortName value gives an empty string,
-                    // which the COM test below then filters out.
-                    string s_PortName = Registry.GetValue(s_RegPath, "PortName", "").ToString();
+                    // and a device with no such key null, read as empty; the COM test below then
+                    // filters it out.
+                    string s_PortName = Registry.GetValue(s_RegPath, "PortName", "")?.ToString() ?? "";
 
                     // This strips the " (COMn)" suffix from the caption, because ComPort.ToString
                     // already puts the port name in front. A match at position 0 is left alone, so
@@ -210,8 +211,9 @@ namespace MilaTor.Windows
         private void ButtonSavePrinter_Click(object sender, RoutedEventArgs e)
         {
             bool isCheckboxChecked = (bool)checkboxUseReceiptPrinter.IsChecked;
-            string selectedPrinter = availableReceiptPrintersComboBox.SelectedItem.ToString();
-            string selectedReceiptSize = receiptSizeComboBox.SelectedItem.ToString();
+            // With no selection (a stored printer or size that isn't listed) the stored value stays.
+            string selectedPrinter = availableReceiptPrintersComboBox.SelectedItem?.ToString() ?? Properties.Settings.Default.ReceiptPrinterName;
+            string selectedReceiptSize = receiptSizeComboBox.SelectedItem?.ToString() ?? Properties.Settings.Default.ReceiptSize;
 
             bool isPrinterChanged = false;
 

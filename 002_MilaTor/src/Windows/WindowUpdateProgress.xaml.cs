@@ -50,7 +50,7 @@ namespace MilaTor.Windows
 						Helper.Cmd("taskkill /f /im \"" + exeName + "\" && timeout /t 1 && \"" + exePath.Replace(exeName, "installer.exe") + "\"");
 					};
 					sw.Start();
-					client.DownloadFileAsync(new Uri("https://files.fenreza.app/winpos/InstallerFenreza.exe"), "installer.exe");
+					client.DownloadFileAsync(new Uri("https://files.fenreza.app/winpos/InstallerFenreza.exe"), exePath.Replace(exeName, "installer.exe"));
 				}
 			}
 			else
@@ -68,7 +68,7 @@ namespace MilaTor.Windows
 			TimeSpan timeSpan = new TimeSpan(
 				0,
 				0,
-				Convert.ToInt32((totalMegabytes - receivedMegabytes) / speed)
+				Convert.ToInt32(speed > 0 ? (totalMegabytes - receivedMegabytes) / speed : 0)
 			);
 
 			string remainingTime = string.Format(Strings.Update_RemainingTime,
