@@ -14,6 +14,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
         public static WebkassaDocument MapToWebkassaDocument(RootObject source, string token, string cashboxUniqueNumber, bool isReturn, int receiptSize)
         {
             var change = (source.Accepted - source.Sum) > 0 ? (source.Accepted - source.Sum) : 0;
+            var firstCashOrder = source.Orders.FindIndex(o => o.Cash);
 
             return new WebkassaDocument
             {
@@ -22,7 +23,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
                 OperationType = MapDocumentOperationType(source.Type),
                 Positions = source.Products.Where(p => p.Product.Type == "inventory").Select(MapPosition).ToList(),
                 TicketModifiers = null,
-                Payments = source.Orders.Select((o, i) => MapPayment(o, i == source.Orders.FindIndex(x => x.Cash) ? change : 0)).ToList(),
+                Payments = source.Orders.Select((o, i) => MapPayment(o, i == firstCashOrder ? change : 0)).ToList(),
                 ReturnBasisDetails = isReturn && source.KkmInfo != null ? MapReturnBasisDetails(source.KkmInfo.CheckInfo) : null,
                 Change = change,
                 RoundType = 0,
