@@ -1,81 +1,163 @@
+using SyvoVel.Integrations.Models.CloudCheckout;
+using System;
+using System.Linq;
+using static SyvoVel.Integrations.CloudCheckout.WebkassaKZ.WebkassaDTO;
+
 namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
 {
-    using SyvoVel.Integrations.Models.CloudCheckout;
-
-    using Newtonsoft.Json;
-
-    /// <summary>
-    /// Cash-in or cash-out request for the Kazakh online fiscal service.
-    /// </summary>
-    public class WebkassaCashRequest
+    public class WebkassaMapper
     {
-        [JsonProperty("token")]
-        public string Token { get; set; }
-
-        [JsonProperty("cashboxUniqueNumber")]
-        public string CashboxUniqueNumber { get; set; }
-
-        [JsonProperty("operationType")]
-        public int OperationType { get; set; }
-
-        [JsonProperty("sum")]
-        public decimal Sum { get; set; }
-
-        [JsonProperty("externalCheckNumber")]
-        public string ExternalCheckNumber { get; set; }
-
-
-        public WebkassaCashRequest(
-            string token,
-            string cashboxUniqueNumber,
-            string operationType,
-            decimal sum,
-            string externalCheckNumber)
+        /// <summary>
+        /// Change is what was accepted above the sum, never below 0; for example accepted 5000 on
+        /// sum 4200 gives 800.
+        /// </summary>
+        public static WebkassaDocument MapToWebkassaDocument(RootObject source, string token, string cashboxUniqueNumber, bool isReturn, int receiptSize)
         {
-            Token = token;
-            CashboxUniqueNumber = cashboxUniqueNumber;
-            // The operation type arrives as a string and is converted to the service's numeric
-            // code by WebkassaMapper.
-            OperationType = WebkassaMapper.MapCashOperationType(operationType);
-            Sum = sum;
-            ExternalCheckNumber = externalCheckNumber;
+            var change = (source.Accepted - source.Sum) > 0 ? (source.Accepted - source.Sum) : 0;
+            var firstCashOrder = source.Orders.FindIndex(o => o.Cash);
+
+            return new WebkassaDocument
+            {
+                Token = token,
+                CashboxUniqueNumber = cashboxUniqueNumber,
+                OperationType = MapDocumentOperationType(source.Type),
+                Positions = source.Products.Where(p => p.Product.Type == "inventory").Select(MapPosition).ToList(),
+                TicketModifiers = null,
+                Payments = source.Orders.Select((o, i) => MapPayment(o, i == firstCashOrder ? change : 0)).ToList(),
+                ReturnBasisDetails = isReturn && source.KkmInfo != null ? MapReturnBasisDetails(source.KkmInfo.CheckInfo) : null,
+                Change = change,
+                RoundType = 0,
+                ExternalCheckNumber = source.Uuid,
+                PaperKind = MapPaperKind(receiptSize)
+            };
+        }
+
+        /// <summary>
+        /// Only products typed "inventory" become positions, filtered by the caller.
+        /// </summary>
+        private static WebkassaPosition MapPosition(ProductWrapper wrapper)
+        {
+            var position = new WebkassaPosition
+            {
+                Count = wrapper.Qty,
+                Price = wrapper.Price,
+                PositionName = wrapper.Product.Name,
+                Discount = wrapper.DiscountSum,
+                Mark = wrapper.MarkingCode,
+                GTIN = wrapper.Product.GTIN,
+                NTIN = wrapper.Product.NTIN
+            };
+
+            // Untaxed or tax-free lines keep the zero tax fields.
+            if (wrapper.Taxes?.Any() == true && !wrapper.Product.TaxFree)
+            {
+                // Only the first tax rate is used when a line has several.
+                var percentageRate = wrapper.Taxes?.Select(t => (int)t.Rate).FirstOrDefault() ?? 0;
+                var taxableRate = percentageRate / (decimal)100;
+
+                position.TaxPercent = percentageRate;
+                // Backs VAT out of a gross sum: 1200 at 20% gives 1200 - 1200/1.2 = 200.00. Abs
+                // keeps it positive for negative sums.
+                position.Tax = Math.Abs(Math.Round(wrapper.Sum - (wrapper.Sum / (decimal.One + taxableRate)),
+                        2, MidpointRounding.AwayFromZero)); // Sum/(1+0.20)
+                position.TaxType = wrapper.Product.TaxFree ? 0 : 100; //100 - stands for VAT and SyvoVel doesn't support additional tax types
+            }
+
+            return position;
+        }
+
+        /// <summary>
+        /// The cash tender grows by the change so payments cover the sum plus what is given back:
+        /// cash 4200 with change 800 sends 5000. Only the first cash order carries the change.
+        /// </summary>
+        private static WebkassaPayment MapPayment(Order order, decimal change)
+        {
+            return new WebkassaPayment
+            {
+                Sum = order.Cash ? order.Sum + change : order.Sum, //In case SyvoVel willl support change request is to extend tender as sum + change
+                PaymentType = order.Cash ? 0 : 1
+            };
+        }
+
+        private static WebkassaReturnBasisDetails MapReturnBasisDetails(CheckInfo checkInfo)
+        {
+            return new WebkassaReturnBasisDetails
+            {
+                CheckNumber = checkInfo.CheckNumber,
+                DateTime = checkInfo.DateTime,
+                IsOffline = checkInfo.IsOffline,
+                RegistrationNumber = checkInfo.RegistrationNumber,
+                Total = checkInfo.Total
+            };
+        }
+
+        /// <summary>
+        /// Any value other than debit or credit throws, case ignored.
+        /// </summary>
+        public static int MapCashOperationType(string operationType)
+        {
+            switch (operationType.ToLower())
+            {
+                case "debit":
+                    return 0;
+
+                case "credit":
+                    return 1;
+
+                default:
+                    throw new Exception("Unknown cash operation type.");
+            }
+        }
+
+        /// <summary>
+        /// Any type other than sales or return_sales throws, case ignored.
+        /// </summary>
+        public static int MapDocumentOperationType(string operationType)
+        {
+            switch (operationType.ToLower())
+            {
+                case "sales":
+                    return 2;
+
+                case "return_sales":
+                    return 3;
+
+                default:
+                    throw new Exception("Unknown document operation type.");
+            }
+        }
+
+        /// <summary>
+        /// Only 57 and 80 mm paper widths are accepted; any other size throws.
+        /// </summary>
+        public static int MapPaperKind(int receiptSize)
+        {
+            switch (receiptSize)
+            {
+                case 57:
+                    return 3;
+
+                case 80:
+                    return 0;
+
+                default:
+                    throw new Exception("Unknown paper length.");
+            }
+        }
+
+        /// <summary>
+        /// Throws if the reply has no cashbox block.
+        /// </summary>
+        public static WebkassaReturnBasisDetails MapToWebkassaReturnBasisDetails(WebkassaResponseData responseData)
+        {
+            return new WebkassaReturnBasisDetails
+            {
+                CheckNumber = responseData.CheckNumber,
+                DateTime = responseData.DateTime,
+                RegistrationNumber = responseData.Cashbox.RegistrationNumber,
+                IsOffline = responseData.OfflineMode,
+                Total = responseData.Total
+            };
         }
     }
-
-    /// <summary>
-    /// Login request that yields the token used by the other requests.
-    /// </summary>
-    public class WebkassaAuthorizeRequest
-    {
-        [JsonProperty("login")]
-        public string Login { get; set; }
-
-        [JsonProperty("password")]
-        public string Password { get; set; }
-
-        public WebkassaAuthorizeRequest(string login, string password)
-        {
-            this.Login = login;
-            this.Password = password;
-        }
-    }
-
-    /// <summary>
-    /// Token and cashbox pair that identifies the session and cashbox for later requests.
-    /// </summary>
-    public class WebkassaInfo
-    {
-        [JsonProperty("token")]
-        public string Token { get; set; }
-
-        [JsonProperty("cashboxUniqueNumber")]
-        public string CashboxUniqueNumber { get; set; }
-
-        public WebkassaInfo(string token, string cashboxUniqueNumber)
-        {
-            Token = token;
-            CashboxUniqueNumber = cashboxUniqueNumber;
-        }
-    }
-
 }
