@@ -57,10 +57,10 @@ namespace SyvoVel.Integrations.Application
             var httpClient = GetTspiotHttpClient();
             var stringContent = GetStringContent(new CheckTspiotMarkingRequest(new[] { marking.Code }));
 
-            var codes = await httpClient.PostAsync("api/v2/codes/check", stringContent);
+            var response = await httpClient.PostAsync("api/v2/codes/check", stringContent);
 
-            var result = CheckResponseStatus(codes);
-            var content = await codes.Content.ReadAsStringAsync();
+            var result = CheckResponseStatus(response);
+            var content = await response.Content.ReadAsStringAsync();
 
             return (result, content);
         }

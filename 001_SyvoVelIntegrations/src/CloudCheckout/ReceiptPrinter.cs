@@ -60,7 +60,7 @@ namespace SyvoVel.Integrations.CloudCheckout
                 var textSize = e.Graphics.MeasureString(receipt.Text, font);
                 // Horizontal offset that centres the text block. For example, width 280 and text
                 // width 240 give 20.
-                var topMargin = (totalWidth - textSize.Width) / 2;
+                var leftMargin = (totalWidth - textSize.Width) / 2;
                 if (receipt.Images != null && receipt.Images.Count > 0)
                 {
                     // Each "[IMAGE:id]" marker splits the text, and image i is placed after text
@@ -70,7 +70,7 @@ namespace SyvoVel.Integrations.CloudCheckout
 
                     for (int lineIndex = 0; lineIndex < lines.Length; lineIndex++)
                     {
-                        AddTextLines(items, e.Graphics, lines[lineIndex], font, topMargin);
+                        AddTextLines(items, e.Graphics, lines[lineIndex], font, leftMargin);
 
                         // The guard skips the trailing segment, which has no image after it.
                         if (lineIndex < receipt.Images.Count)
@@ -90,7 +90,7 @@ namespace SyvoVel.Integrations.CloudCheckout
                 }
                 else
                 {
-                    AddTextLines(items, e.Graphics, receipt.Text, font, topMargin);
+                    AddTextLines(items, e.Graphics, receipt.Text, font, leftMargin);
                 }
                 return items;
             });
@@ -155,9 +155,9 @@ namespace SyvoVel.Integrations.CloudCheckout
 
                 Font defaultFont = AdjustFontSize(e.Graphics, qrBefore, new Font(fontFamily, fontSize), totalWidth);
                 // Same size as defaultFont, created with the regular style explicitly.
-                Font biggerFont = new Font(fontFamily, defaultFont.SizeInPoints, FontStyle.Regular);
+                Font textFont = new Font(fontFamily, defaultFont.SizeInPoints, FontStyle.Regular);
                 SizeF qrBeforeSize = e.Graphics.MeasureString(qrBefore, defaultFont);
-                var topMargin = (totalWidth - qrBeforeSize.Width) / 2;
+                var leftMargin = (totalWidth - qrBeforeSize.Width) / 2;
 
                 // Line types not listed in the switch are skipped silently.
                 foreach (var line in receiptLines)
@@ -165,7 +165,7 @@ namespace SyvoVel.Integrations.CloudCheckout
                     switch (line.Type)
                     {
                         case (int)WebkassaCheckLineType.Text:
-                            items.Add(new PrintItem { Text = line.Value, Font = biggerFont, X = topMargin, Height = biggerFont.GetHeight() });
+                            items.Add(new PrintItem { Text = line.Value, Font = textFont, X = leftMargin, Height = textFont.GetHeight() });
                             break;
                         case (int)WebkassaCheckLineType.Image:
                             Image img = ResizeImage(Base64ToImage(line.Value), (int)qrBeforeSize.Width);
@@ -174,8 +174,8 @@ namespace SyvoVel.Integrations.CloudCheckout
                             break;
                         case (int)WebkassaCheckLineType.QR:
                             Bitmap qr = CreateQrCode(line.Value);
-                            int y = (totalWidth - qr.Width) / 2;
-                            items.Add(new PrintItem { Image = qr, X = y, Height = qr.Height });
+                            int qrX = (totalWidth - qr.Width) / 2;
+                            items.Add(new PrintItem { Image = qr, X = qrX, Height = qr.Height });
                             break;
                     }
                 }
@@ -210,7 +210,7 @@ namespace SyvoVel.Integrations.CloudCheckout
                 }
                 // The vertical limit is taken from the printable area height and falls back to the
                 // page bounds when that is zero.
-                float pageWidth = e.PageSettings.PrintableArea.Height > 0
+                float pageHeight = e.PageSettings.PrintableArea.Height > 0
                     ? e.PageSettings.PrintableArea.Height
                     : e.PageBounds.Height;
                 float y = 0;
@@ -219,7 +219,7 @@ namespace SyvoVel.Integrations.CloudCheckout
                     PrintItem item = items[index];
                     // The y > 0 check always places at least one item per page, even one taller
                     // than the page, so the loop cannot stall.
-                    if (y > 0 && y + item.Height > pageWidth)
+                    if (y > 0 && y + item.Height > pageHeight)
                     {
                         break;
                     }

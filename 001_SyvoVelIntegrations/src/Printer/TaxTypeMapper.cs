@@ -21,31 +21,31 @@ public static class TaxTypeMapper
     /// Breaks a bitmask into code strings. For example, 38 = 32+4+2 gives "03", "05" and "04". Bit
     /// 8 is never checked.
     /// </summary>
-    public static IEnumerable<string> ParseToTaxationTypes(uint bytePool)
+    public static IEnumerable<string> ParseToTaxationTypes(uint taxationBits)
     {
         var taxationTypes = new HashSet<string>();
-        if (bytePool / 32 > 0)
+        if (taxationBits / 32 > 0)
         {
             taxationTypes.Add("03");
             // Removes the bit just handled, so the next, smaller test sees only lower bits.
-            bytePool %= 32;
+            taxationBits %= 32;
         }
-        if (bytePool / 16 > 0)
+        if (taxationBits / 16 > 0)
         {
             taxationTypes.Add("01");
-            bytePool %= 16;
+            taxationBits %= 16;
         }
-        if (bytePool / 4 > 0)
+        if (taxationBits / 4 > 0)
         {
             taxationTypes.Add("05");
-            bytePool %= 4;
+            taxationBits %= 4;
         }
-        if (bytePool / 2 > 0)
+        if (taxationBits / 2 > 0)
         {
             taxationTypes.Add("04");
-            bytePool %= 2;
+            taxationBits %= 2;
         }
-        if (bytePool / 1 > 0)
+        if (taxationBits / 1 > 0)
         {
             taxationTypes.Add("02");
         }

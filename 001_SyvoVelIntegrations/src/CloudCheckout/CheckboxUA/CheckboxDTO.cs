@@ -25,7 +25,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
             /// stored in CheckboxCheckInfo.
             /// </summary>
             [JsonProperty("relation_id")]
-            public string LoadPaymentId { get; set; }
+            public string LoanPaymentId { get; set; }
 
             [JsonProperty("order")]
             public OrderDTO Order { get; set; }

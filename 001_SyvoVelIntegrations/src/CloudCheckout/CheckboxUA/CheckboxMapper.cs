@@ -69,7 +69,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
             return new CheckboxDTO.CheckboxLoanPaymentRequest
             {
                 Checkbox = new CheckboxInfo(token, licenseKey),
-                LoadPaymentId = loanPaymentId,
+                LoanPaymentId = loanPaymentId,
                 Order = order
             };
         }

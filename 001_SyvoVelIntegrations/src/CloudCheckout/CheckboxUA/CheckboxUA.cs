@@ -211,7 +211,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
                 // available for a later top-up.
                 CheckInfo = new CheckboxDTO.CheckboxCheckInfo
                 {
-                    RelationId = resultData.LoadPaymentId
+                    RelationId = resultData.LoanPaymentId
                 };
                 var check = resultData.Check;
                 var qr = resultData.QR;
@@ -247,7 +247,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
 
                 CheckInfo = new CheckboxDTO.CheckboxCheckInfo
                 {
-                    RelationId = resultData.LoadPaymentId
+                    RelationId = resultData.LoanPaymentId
                 };
                 var check = resultData.Check;
                 var qr = resultData.QR;
@@ -284,7 +284,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
 
                 CheckInfo = new CheckboxDTO.CheckboxCheckInfo
                 {
-                    RelationId = resultData.LoadPaymentId
+                    RelationId = resultData.LoanPaymentId
                 };
                 var check = resultData.Check;
                 var qr = resultData.QR;

@@ -17,5 +17,5 @@ public struct CloudCheckoutResultData
     public string QR { get; private set; }
     
     [JsonProperty("pre_payment_relation_id")]
-    public string LoadPaymentId { get; private set; }
+    public string LoanPaymentId { get; private set; }
 }

@@ -197,8 +197,8 @@ namespace SyvoVel.Integrations.Terminal.Sber
         private void SetCheck(string slip)
         {
             slip = slip ?? string.Empty;
-            int num = slip.IndexOf("~S");
-            LastCheck = slip.Substring(0, (num == -1) ? slip.Length : num).Replace("~Q", "").TrimEnd();
+            int signatureIndex = slip.IndexOf("~S");
+            LastCheck = slip.Substring(0, (signatureIndex == -1) ? slip.Length : signatureIndex).Replace("~Q", "").TrimEnd();
         }
 
         public string GetCheck()
