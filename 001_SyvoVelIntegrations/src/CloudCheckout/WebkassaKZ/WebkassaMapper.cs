@@ -53,7 +53,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
             {
                 // Only the first tax rate is used when a line has several.
                 var percentageRate = wrapper.Taxes?.Select(t => (int)t.Rate).FirstOrDefault() ?? 0;
-                var taxableRate = percentageRate / (decimal)100;
+                var taxableRate = percentageRate / 100m;
 
                 position.TaxPercent = percentageRate;
                 // Backs VAT out of a gross sum: 1200 at 20% gives 1200 - 1200/1.2 = 200.00. Abs

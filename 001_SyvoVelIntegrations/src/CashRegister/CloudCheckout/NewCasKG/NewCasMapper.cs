@@ -36,7 +36,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG
             Article = wrapper.Product.Code,
             CalcType = MapCalcType(wrapper.Product.Type),
             VatRate = wrapper.Taxes?.Select(t => (int)t.Rate).FirstOrDefault() ?? 0,
-            StRate = (decimal)(wrapper.Nsp > 0 ? wrapper.Nsp : 0),
+            StRate = wrapper.Nsp > 0 ? wrapper.Nsp : 0,
             Mark = wrapper.MarkingCode ?? "",
             Unit = wrapper.Product.Unit,
             Total = wrapper.Sum
@@ -47,7 +47,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG
             PayType = !order.Cash ? 1 : 0,
             Total = order.Sum,
             Title = order.Cash ? "Наличными" : string.IsNullOrWhiteSpace(order.TerminalName) ? "Безналичными" : order.TerminalName,
-            Paid = order.Cash ? true : false,
+            Paid = order.Cash,
         };
 
 
