@@ -1,3 +1,4 @@
+using SyvoVel.Const;
 using SyvoVel.Integrations.Models.QRDisplay;
 using SyvoVel.Integrations.Models.QRDisplay.MertechJsonModels;
 using SyvoVel.Localization;
@@ -66,7 +67,7 @@ namespace SyvoVel.Integrations.QRDisplay
 
             // Начинаем пуллинг до момента оплаты
             int statusCode = (int)httpResponse.StatusCode;
-            if (statusCode.Equals(200))
+            if (statusCode.Equals(Res.Consts.HTTP_RESPONSE_OK))
             {
                 // Polls every 3 seconds with no time limit; a status not listed in the switch
                 // keeps polling, like PENDING.
@@ -83,7 +84,7 @@ namespace SyvoVel.Integrations.QRDisplay
                             this.ResultDescription = qrStatus.DynamicQRStatus;
                             // 200 and 400 here mean paid or not paid, not real HTTP statuses; a
                             // failed showQR call returns the driver's own status code instead.
-                            return 200;
+                            return Res.MertechConsts.SUCCESS;
                         case "CANCELED":
                         case "REJECTED":
                         case "EMPTY":
@@ -91,7 +92,7 @@ namespace SyvoVel.Integrations.QRDisplay
                         case "STATIC":
                             await ClearDisplay();
                             this.ResultDescription = qrStatus.DynamicQRStatus;
-                            return 400;
+                            return Res.MertechConsts.ERROR;
                     }
                 }
             }
@@ -136,7 +137,7 @@ namespace SyvoVel.Integrations.QRDisplay
 
             //Определяем выполнилась ли настройка проверяя Статус Http
             int statusCode = (int)httpResponse.StatusCode;
-            if (statusCode.Equals(200))
+            if (statusCode.Equals(Res.Consts.HTTP_RESPONSE_OK))
             {
                 this.ResultDescription = Strings.Result_Success;
             }

@@ -1,3 +1,4 @@
+using SyvoVel.Const;
 using SyvoVel.Integrations.Models.CloudCheckout;
 using Newtonsoft.Json;
 using System.Linq;
@@ -84,9 +85,9 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
             var responseObject = JsonConvert.DeserializeObject<CloudCheckoutResponse>(responseString);
 
             LastResultDesc = responseObject.ResultDescription; 
-            if (!responseObject.Status) return -1;
+            if (!responseObject.Status) return Res.CloudCheckoutConsts.ERROR;
 
-            return 0;
+            return Res.CloudCheckoutConsts.SUCCESS;
         }
 
         public async Task<int> SetNewToken(string name, string password)
@@ -106,9 +107,9 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
             if (responseObject.Value != null)
             {
                 AccessToken = responseObject.Value;
-                return 0;
+                return Res.CloudCheckoutConsts.SUCCESS;
             }
-            return -1;
+            return Res.CloudCheckoutConsts.ERROR;
         }
 
         public async Task<int> OpenShift(CloudCheckoutShiftInfo shiftInfo)
@@ -138,7 +139,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
 
             var responseStatus = await CheckResponseStatus(response);
 
-            if (responseStatus == 0)
+            if (responseStatus == Res.CloudCheckoutConsts.SUCCESS)
             {
                 // The body is read a second time; this relies on the buffered content that
                 // ReadAsStringAsync leaves behind.
@@ -202,7 +203,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
 
             var responseStatus = await CheckResponseStatus(response);
 
-            if (responseStatus == 0)
+            if (responseStatus == Res.CloudCheckoutConsts.SUCCESS)
             {
                 var responseObject = JsonConvert.DeserializeObject<CloudCheckoutResponse>(await response.Content.ReadAsStringAsync());
                 var resultData = responseObject.ResultData.Value;
@@ -240,7 +241,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
 
             var responseStatus = await CheckResponseStatus(response);
 
-            if (responseStatus == 0)
+            if (responseStatus == Res.CloudCheckoutConsts.SUCCESS)
             {
                 var responseObject = JsonConvert.DeserializeObject<CloudCheckoutResponse>(await response.Content.ReadAsStringAsync());
                 var resultData = responseObject.ResultData.Value;
@@ -277,7 +278,7 @@ namespace SyvoVel.Integrations.CloudCheckout.CheckboxUA
 
             var responseStatus = await CheckResponseStatus(response);
 
-            if (responseStatus == 0)
+            if (responseStatus == Res.CloudCheckoutConsts.SUCCESS)
             {
                 var responseObject = JsonConvert.DeserializeObject<CloudCheckoutResponse>(await response.Content.ReadAsStringAsync());
                 var resultData = responseObject.ResultData.Value;

@@ -1,3 +1,4 @@
+using SyvoVel.Const;
 using SyvoVel.CSDebug;
 using SyvoVel.Integrations.CashRegister.CloudCheckout;
 using SyvoVel.Integrations.Models.CloudCheckout;
@@ -72,13 +73,13 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
                     CheckInfo = WebkassaMapper.MapToWebkassaReturnBasisDetails(result.Data);
                 }
 
-                return 0;
+                return Res.CloudCheckoutConsts.SUCCESS;
             }
             else //Errors received
             {
                 WebkassaError error = result.WebkassaErrors.First();
                 LastResultDesc = $"Error {error.Code} - {error.Text}";
-                return -1;
+                return Res.CloudCheckoutConsts.ERROR;
             }
         }
 
@@ -130,7 +131,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
                 if (authToken != null)
                 {
                     AuthToken = authToken;
-                    return 0;
+                    return Res.CloudCheckoutConsts.SUCCESS;
                 }
             }
             catch (Exception)
@@ -138,7 +139,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
                 Log.WriteLine(LogType.Error, authResult);
             }
 
-            return -1;
+            return Res.CloudCheckoutConsts.ERROR;
         }
 
         /// <summary>
@@ -146,7 +147,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
         /// </summary>
         public async Task<int> OpenShift(CloudCheckoutShiftInfo shiftInfo)
         {
-            return 0;
+            return Res.CloudCheckoutConsts.SUCCESS;
         }
 
         /// <summary>
@@ -194,7 +195,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
                     if (MessageBox.Show("Do you want to fiscalize this request?", "Fiscalization",
                         MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.No)
                     {
-                        return 0;
+                        return Res.CloudCheckoutConsts.SUCCESS;
                     }
                     break;
 
@@ -203,7 +204,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
                         MessageBox.Show("Do you want to fiscalize this request?", "Fiscalization",
                         MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.No)
                     {
-                        return 0;
+                        return Res.CloudCheckoutConsts.SUCCESS;
                     }
                     break;
             }
@@ -217,7 +218,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
 
             // Print only after the service accepted the check, since the printed form is fetched
             // by its external number.
-            if (responseStatus == 0)
+            if (responseStatus == Res.CloudCheckoutConsts.SUCCESS)
             {
                 await PrintCheck(request, receiptSize);
             }
@@ -238,7 +239,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
             HttpResponseMessage httpResponseMessage = await httpClient.PostAsync("check", stringContent);
             int responseStatus = await CheckResponseStatus(httpResponseMessage);
 
-            if (responseStatus == 0)
+            if (responseStatus == Res.CloudCheckoutConsts.SUCCESS)
             {
                 await PrintCheck(request, receiptSize);
             }
@@ -252,7 +253,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
         public async Task<int> LoanPayment(LoanPaymentDoc loanPaymentDoc, int receiptSize)
         {
             LastResultDesc = Strings.Error_CloudCheckoutNotSupported;
-            return -1;
+            return Res.CloudCheckoutConsts.ERROR;
         }
     }
 }

@@ -1,3 +1,4 @@
+using SyvoVel.Const;
 using SyvoVel.Integrations.Models.CloudCheckout;
 using System;
 using System.Linq;
@@ -75,7 +76,7 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
             return new WebkassaPayment
             {
                 Sum = order.Cash ? order.Sum + change : order.Sum, //In case SyvoVel willl support change request is to extend tender as sum + change
-                PaymentType = order.Cash ? 0 : 1
+                PaymentType = order.Cash ? Res.WebkassaConsts.CASH_PAYMENT_TYPE : Res.WebkassaConsts.CARD_PAYMENT_TYPE
             };
         }
 
@@ -99,10 +100,10 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
             switch (operationType.ToLower())
             {
                 case "debit":
-                    return 0;
+                    return Res.WebkassaConsts.DEBIT_OPERATION_TYPE;
 
                 case "credit":
-                    return 1;
+                    return Res.WebkassaConsts.CREDIT_OPERATION_TYPE;
 
                 default:
                     throw new Exception("Unknown cash operation type.");
@@ -117,10 +118,10 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
             switch (operationType.ToLower())
             {
                 case "sales":
-                    return 2;
+                    return Res.WebkassaConsts.SALES_OPERATION_TYPE;
 
                 case "return_sales":
-                    return 3;
+                    return Res.WebkassaConsts.RETURN_SALES_OPERATION_TYPE;
 
                 default:
                     throw new Exception("Unknown document operation type.");
@@ -135,10 +136,10 @@ namespace SyvoVel.Integrations.CloudCheckout.WebkassaKZ
             switch (receiptSize)
             {
                 case 57:
-                    return 3;
+                    return Res.WebkassaConsts.LENGTH_57_MM_PAPER_KIND;
 
                 case 80:
-                    return 0;
+                    return Res.WebkassaConsts.LENGTH_80_MM_PAPER_KIND;
 
                 default:
                     throw new Exception("Unknown paper length.");

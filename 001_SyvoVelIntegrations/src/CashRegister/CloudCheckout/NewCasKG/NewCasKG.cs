@@ -1,3 +1,4 @@
+using SyvoVel.Const;
 using SyvoVel.CSDebug;
 using SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG;
 using SyvoVel.Integrations.CloudCheckout;
@@ -120,7 +121,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG
             {
                 Log.WriteLine(LogType.Error, ex.Message);
             }
-            return -1;
+            return Res.CloudCheckoutConsts.ERROR;
         }
 
         /// <summary>
@@ -216,7 +217,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG
                         if (MessageBox.Show("Do you want to fiscalize this request?",
                             "Fiscalization", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.No)
                         {
-                            return 0;
+                            return Res.CloudCheckoutConsts.SUCCESS;
                         }
                         break;
                     }
@@ -228,7 +229,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG
                         if (!isExistCard && MessageBox.Show("Do you want to fiscalize this request?",
                             "Fiscalization", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.No)
                         {
-                            return 0;
+                            return Res.CloudCheckoutConsts.SUCCESS;
                         }
                         break;
                     }
@@ -261,7 +262,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.NewCasKG
         {
             // Not supported by this service; always fails with -1 and a localized message.
             LastResultDesc = Strings.Error_CloudCheckoutNotSupported;
-            return -1;
+            return Res.CloudCheckoutConsts.ERROR;
         }
     }
 }

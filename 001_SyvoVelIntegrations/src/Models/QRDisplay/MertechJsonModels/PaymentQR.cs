@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using SyvoVel.Const;
 
 namespace SyvoVel.Integrations.Models.QRDisplay.MertechJsonModels
 {
@@ -17,7 +18,7 @@ namespace SyvoVel.Integrations.Models.QRDisplay.MertechJsonModels
         /// Defaults to 5 unless it is set through deserialization.
         /// </summary>
         [JsonProperty("ttl")]
-        public int TTL { get; private set; } = 5;
+        public int TTL { get; private set; } = Res.Consts.QR_DISPLAY_TIME_TO_LIVE_MINUTES;
 
         public PaymentQR(int amount)
         {

@@ -1,3 +1,4 @@
+using SyvoVel.Const;
 using SyvoVel.Integrations.CloudCheckout;
 using static SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager.KasaManagerCheckboxDTO;
 using SyvoVel.Integrations.Models.CloudCheckout;
@@ -52,10 +53,10 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager
 
             if (kasaManagerResponseResult.Status == "DONE" || response.IsSuccessStatusCode)
             {
-                return 0;
+                return Res.CloudCheckoutConsts.SUCCESS;
             }
 
-            return -1;
+            return Res.CloudCheckoutConsts.ERROR;
         }
 
         public async Task<int> SetNewToken(string name, string password)
@@ -65,13 +66,13 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager
                 var response = await GetFenrezaHttpClient().GetAsync("kasa/status");
 
                 if (response.IsSuccessStatusCode)
-                    return 0;
+                    return Res.CloudCheckoutConsts.SUCCESS;
                 else
-                    return -1;
+                    return Res.CloudCheckoutConsts.ERROR;
             }
             catch (Exception)
             {
-                return -1;
+                return Res.CloudCheckoutConsts.ERROR;
             }
         }
 
@@ -115,7 +116,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager
             if (rootObject.Sum > (rootObject.Orders?.Sum(x => x.Sum) ?? 0))
             {
                 LastResultDesc = Localization.Strings.Error_CloudCheckoutNotSupported;
-                return -1;
+                return Res.CloudCheckoutConsts.ERROR;
             }
 
             var httpClient = GetFenrezaHttpClient();
@@ -140,7 +141,7 @@ namespace SyvoVel.Integrations.CashRegister.CloudCheckout.CheckboxUA.KasaManager
         public Task<int> LoanPayment(LoanPaymentDoc loanPaymentDoc, int receiptSize)
         {
             LastResultDesc = Localization.Strings.Error_CloudCheckoutNotSupported;
-            return Task.FromResult(-1);
+            return Task.FromResult(Res.CloudCheckoutConsts.ERROR);
         }
     }
 }
