@@ -5,6 +5,7 @@ using SyvoVel.Integrations.Models.Printer;
 using SyvoVel.Integrations.Models.Printer.CS;
 using SyvoVel.Localization;
 using DrvFRLib;
+using SyvoVel.Const;
 
 namespace SyvoVel.Integrations.Printer
 {
@@ -46,7 +47,7 @@ namespace SyvoVel.Integrations.Printer
             drvfr.GetFieldStruct();
             drvfr.WriteTable();
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         /// <summary>
@@ -56,7 +57,7 @@ namespace SyvoVel.Integrations.Printer
         public string GetName()
         {
             var result = CheckStatus();
-            if (result == 0)
+            if (result == Res.ShtrihmConsts.OK)
             {
                 drvfr.ReadSerialNumber();
                 var serialNumber = drvfr.SerialNumber;
@@ -94,7 +95,7 @@ namespace SyvoVel.Integrations.Printer
             // and on failure all flags are false.
             CheckStatus();
             var code = drvfr.GetShortECRStatus();
-            if (code == 0)
+            if (code == Res.ShtrihmConsts.OK)
             {
                 // The optical sensor value is inverted before it is passed on.
                 status = new PrinterShortStatus(drvfr.IsDrawerOpen, drvfr.ReceiptRibbonIsPresent, !drvfr.ReceiptRibbonOpticalSensor, drvfr.LidPositionSensor);
@@ -152,20 +153,20 @@ namespace SyvoVel.Integrations.Printer
             // Mode 3 (24 hours elapsed) closes the shift and then tries again. Mode 8 or a
             // corrupted last FM record cancels the open document and then tries again. A failure
             // at either step ends with GetResultCode.
-            if (drvfr.ECRMode == 3) // 24 часа кончились
+            if (drvfr.ECRMode == Res.ShtrihmConsts.SHIFT_EXPIRED) // 24 часа кончились
             {
                 var closeResult = PrintCloseShift(new CSDataShiftClose(data.Name, data.Inn));
-                if (closeResult == 0)
+                if (closeResult == Res.ShtrihmConsts.OK)
                 {
                     return PrintOpenShift(data);
                 }
 
                 return GetResultCode();
             }
-            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == 8)
+            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == Res.ShtrihmConsts.DOCUMENT_OPEN)
             {
                 var cancelResult = CancelCheck();
-                if (cancelResult == 0)
+                if (cancelResult == Res.ShtrihmConsts.OK)
                 {
                     return PrintOpenShift(data);
                 }
@@ -176,7 +177,7 @@ namespace SyvoVel.Integrations.Printer
             // Cashier tags must be sent between FNBeginOpenSession and FNOpenSession, where the
             // device accepts them for the shift-open document. A null data skips them.
             var openResult = drvfr.FNBeginOpenSession();
-            if (openResult != 0)
+            if (openResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -188,7 +189,7 @@ namespace SyvoVel.Integrations.Printer
             }
 
             var fnOpenResult = drvfr.FNOpenSession();
-            if (fnOpenResult != 0)
+            if (fnOpenResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -197,13 +198,13 @@ namespace SyvoVel.Integrations.Printer
 
             // An interrupted print is resumed. The shift is already open in the FN, so 0 is
             // returned whatever ContinuePrint reports.
-            if (drvfr.LastPrintResult != 0)
+            if (drvfr.LastPrintResult != Res.ShtrihmConsts.OK)
             {
                 drvfr.ContinuePrint();
-                return 0;
+                return Res.ShtrihmConsts.OK;
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         public int PrintCloseShift(CSDataShiftClose data)
@@ -211,14 +212,14 @@ namespace SyvoVel.Integrations.Printer
             CheckStatus();
             drvfr.GetECRStatus();
             // Mode 4 means the shift is already closed, so 0 is returned without printing.
-            if (drvfr.ECRMode == 4)
+            if (drvfr.ECRMode == Res.ShtrihmConsts.SHIFT_CLOSED)
             {
-                return 0;
+                return Res.ShtrihmConsts.OK;
             }
-            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == 8)
+            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == Res.ShtrihmConsts.DOCUMENT_OPEN)
             {
                 var cancelResult = CancelCheck();
-                if (cancelResult == 0)
+                if (cancelResult == Res.ShtrihmConsts.OK)
                 {
                     return PrintCloseShift(data);
                 }
@@ -226,8 +227,8 @@ namespace SyvoVel.Integrations.Printer
                 return GetResultCode();
             }
 
-            var openResult = drvfr.FNBeginCloseSession();
-            if (openResult != 0)
+            var beginCloseResult = drvfr.FNBeginCloseSession();
+            if (beginCloseResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -238,21 +239,21 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.SendTag(1203, 7, data.Inn);
             }
 
-            var fnOpenResult = drvfr.FNCloseSession();
-            if (fnOpenResult != 0)
+            var fnCloseResult = drvfr.FNCloseSession();
+            if (fnCloseResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
 
             drvfr.GetECRStatus();
 
-            if (drvfr.LastPrintResult != 0)
+            if (drvfr.LastPrintResult != Res.ShtrihmConsts.OK)
             {
                 drvfr.ContinuePrint();
-                return 0;
+                return Res.ShtrihmConsts.OK;
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         public int PrintCashIncome(CSOrder order)
@@ -260,12 +261,12 @@ namespace SyvoVel.Integrations.Printer
             CheckStatus();
             drvfr.Summ1 = Math.Abs(order.Sum);
             var result = drvfr.CashIncome();
-            if (result != 0)
+            if (result != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         public int PrintCashOutcome(CSOrder order)
@@ -273,12 +274,12 @@ namespace SyvoVel.Integrations.Printer
             CheckStatus();
             drvfr.Summ1 = Math.Abs(order.Sum);
             var result = drvfr.CashOutcome();
-            if (result != 0)
+            if (result != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         public int PrintReturnSaleDoc(CSDocument doc)
@@ -288,14 +289,14 @@ namespace SyvoVel.Integrations.Printer
             // An expired (3) or closed (4) shift is closed, the device waits for printing, a new
             // shift is opened, and the document is retried. The same cashier name and INN are used
             // for both shift documents.
-            if (drvfr.ECRMode == 3 || drvfr.ECRMode == 4) // 24 часа кончились || закрыт
+            if (drvfr.ECRMode == Res.ShtrihmConsts.SHIFT_EXPIRED || drvfr.ECRMode == Res.ShtrihmConsts.SHIFT_CLOSED) // 24 часа кончились || закрыт
             {
                 var closeResult = PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn));
-                if (closeResult == 0)
+                if (closeResult == Res.ShtrihmConsts.OK)
                 {
                     drvfr.WaitForPrinting();
                     var openResult = PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn));
-                    if (openResult == 0)
+                    if (openResult == Res.ShtrihmConsts.OK)
                     {
                         drvfr.WaitForPrinting();
                         return PrintReturnSaleDoc(doc);
@@ -304,15 +305,15 @@ namespace SyvoVel.Integrations.Printer
 
                 return GetResultCode();
             }
-            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == 8)
+            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == Res.ShtrihmConsts.DOCUMENT_OPEN)
             {
                 // Printing is first resumed with ContinuePrint. Only if that fails is the stuck
                 // document cancelled and the whole receipt retried.
-                var cancelResult = drvfr.ContinuePrint();
-                if (cancelResult != 0)
+                var continueResult = drvfr.ContinuePrint();
+                if (continueResult != Res.ShtrihmConsts.OK)
                 {
-                    cancelResult = CancelCheck();
-                    if (cancelResult == 0)
+                    var cancelResult = CancelCheck();
+                    if (cancelResult == Res.ShtrihmConsts.OK)
                     {
                         return PrintReturnSaleDoc(doc);
                     }
@@ -325,7 +326,7 @@ namespace SyvoVel.Integrations.Printer
                 }
             }
 
-            drvfr.CheckType = 2;   // ЧЕК ВОЗВРАТА ПРИХОДА
+            drvfr.CheckType = Res.ShtrihmConsts.RETURN_SALE_CHECK_TYPE;   // ЧЕК ВОЗВРАТА ПРИХОДА
 
             // Не печатать чек.
             if (!doc.IsPaperCheck)
@@ -333,8 +334,8 @@ namespace SyvoVel.Integrations.Printer
                 DisablePrintNextDoc();
             }
 
-            var openResult1 = drvfr.OpenCheck();
-            if (openResult1 != 0)
+            var openCheckResult = drvfr.OpenCheck();
+            if (openCheckResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -342,7 +343,7 @@ namespace SyvoVel.Integrations.Printer
             var fnFfdVersion = GetFfdVersion();
             // Marking codes are checked after OpenCheck and before any position is registered.
             // FNSendItemBarcode later refers to codes already accepted here.
-            if (CheckMarkingCodes(fnFfdVersion, doc.Products, out IDictionary<string, int> markingCodesCheckResult, true) != 0)
+            if (CheckMarkingCodes(fnFfdVersion, doc.Products, out IDictionary<string, int> markingCodesCheckResult, true) != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -360,7 +361,7 @@ namespace SyvoVel.Integrations.Printer
             // 0 means no mapping, and the FN's own taxation type is then kept. The sale path
             // assigns the value even when it is 0.
             var taxType = TaxTypeMapper.GetTaxType(doc.TaxType);
-            if (taxType != 0)
+            if (taxType != Res.ShtrihmConsts.TAX_TYPE_DEFAULT)
             {
                 drvfr.TaxType = taxType;
             }
@@ -374,7 +375,7 @@ namespace SyvoVel.Integrations.Printer
             // isReturnSale is passed as false, so the credit and advance signs and the marking
             // requisites follow the same rules as a sale.
             var regResult = RegisterPositions(doc.Products, fnFfdVersion, isReturnSale: false, partialPayment, doc.IsCredit);
-            if (regResult != 0)
+            if (regResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -384,7 +385,7 @@ namespace SyvoVel.Integrations.Printer
             // be zeroed first.
             ClearPayments();
             var paymentsResult = RegisterPayments(doc.Orders);
-            if (paymentsResult != 0)
+            if (paymentsResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -396,7 +397,7 @@ namespace SyvoVel.Integrations.Printer
             drvfr.DiscountOnCheck = 0;
             drvfr.StringForPrinting = "";
             var closeCheckResult = drvfr.FNCloseCheckEx();
-            if (closeCheckResult != 0)
+            if (closeCheckResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -405,12 +406,12 @@ namespace SyvoVel.Integrations.Printer
 
             // The receipt is already closed in the FN at this point. A failed ContinuePrint still
             // returns 0 and, in that case, skips the buffer clear below.
-            if (drvfr.LastPrintResult != 0)
+            if (drvfr.LastPrintResult != Res.ShtrihmConsts.OK)
             {
-                var continResult = drvfr.ContinuePrint();
-                if (continResult != 0)
+                var continueResult = drvfr.ContinuePrint();
+                if (continueResult != Res.ShtrihmConsts.OK)
                 {
-                    return 0;
+                    return Res.ShtrihmConsts.OK;
                 }
             }
 
@@ -422,21 +423,21 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.FNMarkingClearBuffer();
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         public int PrintSaleDoc(CSDocument doc)
         {
             CheckStatus();
             drvfr.GetECRStatus();
-            if (drvfr.ECRMode == 3 || drvfr.ECRMode == 4) // 24 часа кончились || закрыт
+            if (drvfr.ECRMode == Res.ShtrihmConsts.SHIFT_EXPIRED || drvfr.ECRMode == Res.ShtrihmConsts.SHIFT_CLOSED) // 24 часа кончились || закрыт
             {
                 var closeResult = PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn));
-                if (closeResult == 0)
+                if (closeResult == Res.ShtrihmConsts.OK)
                 {
                     drvfr.WaitForPrinting();
                     var openResult = PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn));
-                    if (openResult == 0)
+                    if (openResult == Res.ShtrihmConsts.OK)
                     {
                         drvfr.WaitForPrinting();
                         return PrintSaleDoc(doc);
@@ -445,13 +446,13 @@ namespace SyvoVel.Integrations.Printer
 
                 return GetResultCode();
             }
-            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == 8)
+            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == Res.ShtrihmConsts.DOCUMENT_OPEN)
             {
-                var cancelResult = drvfr.ContinuePrint();
-                if (cancelResult != 0)
+                var continueResult = drvfr.ContinuePrint();
+                if (continueResult != Res.ShtrihmConsts.OK)
                 {
-                    cancelResult = CancelCheck();
-                    if (cancelResult == 0)
+                    var cancelResult = CancelCheck();
+                    if (cancelResult == Res.ShtrihmConsts.OK)
                     {
                         return PrintSaleDoc(doc);
                     }
@@ -464,7 +465,7 @@ namespace SyvoVel.Integrations.Printer
                 }
             }
 
-            drvfr.CheckType = 0;   // ЧЕК ПРИХОДА
+            drvfr.CheckType = Res.ShtrihmConsts.SALE_CHECK_TYPE;   // ЧЕК ПРИХОДА
 
             // Не печатать чек.
             if (!doc.IsPaperCheck)
@@ -472,14 +473,14 @@ namespace SyvoVel.Integrations.Printer
                 DisablePrintNextDoc();
             }
 
-            var openResult1 = drvfr.OpenCheck();
-            if (openResult1 != 0)
+            var openCheckResult = drvfr.OpenCheck();
+            if (openCheckResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
 
             var fnFfdVersion = GetFfdVersion();
-            if (CheckMarkingCodes(fnFfdVersion, doc.Products, out IDictionary<string, int> markingCodesCheckResult, false) != 0)
+            if (CheckMarkingCodes(fnFfdVersion, doc.Products, out IDictionary<string, int> markingCodesCheckResult, false) != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -506,14 +507,14 @@ namespace SyvoVel.Integrations.Printer
             }
 
             var regResult = RegisterPositions(doc.Products, fnFfdVersion, isReturnSale: false, partialPayment, doc.IsCredit);
-            if (regResult != 0)
+            if (regResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
 
             ClearPayments();
             var paymentsResult = RegisterPayments(doc.Orders);
-            if (paymentsResult != 0)
+            if (paymentsResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -525,7 +526,7 @@ namespace SyvoVel.Integrations.Printer
             drvfr.DiscountOnCheck = 0;
             drvfr.StringForPrinting = "";
             var closeCheckResult = drvfr.FNCloseCheckEx();
-            if (closeCheckResult != 0)
+            if (closeCheckResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -534,12 +535,12 @@ namespace SyvoVel.Integrations.Printer
 
             // The receipt is already closed in the FN at this point. A failed ContinuePrint still
             // returns 0 and, in that case, skips the buffer clear below.
-            if (drvfr.LastPrintResult != 0)
+            if (drvfr.LastPrintResult != Res.ShtrihmConsts.OK)
             {
-                var continResult = drvfr.ContinuePrint();
-                if (continResult != 0)
+                var continueResult = drvfr.ContinuePrint();
+                if (continueResult != Res.ShtrihmConsts.OK)
                 {
-                    return 0;
+                    return Res.ShtrihmConsts.OK;
                 }
             }
 
@@ -551,7 +552,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.FNMarkingClearBuffer();
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         public int PrintLoanPaymentDoc(CSLoanPaymentDoc loanPaymentDoc)
@@ -563,14 +564,14 @@ namespace SyvoVel.Integrations.Printer
             doc.ClientEmailPhone = loanPaymentDoc.ClientEmailPhone;
             CheckStatus();
             drvfr.GetECRStatus();
-            if (drvfr.ECRMode == 3 || drvfr.ECRMode == 4) // 24 часа кончились || закрыт
+            if (drvfr.ECRMode == Res.ShtrihmConsts.SHIFT_EXPIRED || drvfr.ECRMode == Res.ShtrihmConsts.SHIFT_CLOSED) // 24 часа кончились || закрыт
             {
                 var closeResult = PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn));
-                if (closeResult == 0)
+                if (closeResult == Res.ShtrihmConsts.OK)
                 {
                     drvfr.WaitForPrinting();
                     var openResult = PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn));
-                    if (openResult == 0)
+                    if (openResult == Res.ShtrihmConsts.OK)
                     {
                         drvfr.WaitForPrinting();
                         return PrintLoanPaymentDoc(loanPaymentDoc);
@@ -579,13 +580,13 @@ namespace SyvoVel.Integrations.Printer
 
                 return GetResultCode();
             }
-            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == 8)
+            else if (drvfr.IsLastFMRecordCorrupted || drvfr.ECRMode == Res.ShtrihmConsts.DOCUMENT_OPEN)
             {
-                var cancelResult = drvfr.ContinuePrint();
-                if (cancelResult != 0)
+                var continueResult = drvfr.ContinuePrint();
+                if (continueResult != Res.ShtrihmConsts.OK)
                 {
-                    cancelResult = CancelCheck();
-                    if (cancelResult == 0)
+                    var cancelResult = CancelCheck();
+                    if (cancelResult == Res.ShtrihmConsts.OK)
                     {
                         return PrintLoanPaymentDoc(loanPaymentDoc);
                     }
@@ -598,7 +599,7 @@ namespace SyvoVel.Integrations.Printer
                 }
             }
 
-            drvfr.CheckType = 0;   // ЧЕК ПРИХОДА
+            drvfr.CheckType = Res.ShtrihmConsts.SALE_CHECK_TYPE;   // ЧЕК ПРИХОДА
 
             // Не печатать чек.
             if (!doc.IsPaperCheck)
@@ -606,15 +607,15 @@ namespace SyvoVel.Integrations.Printer
                 DisablePrintNextDoc();
             }
 
-            var openResult1 = drvfr.OpenCheck();
-            if (openResult1 != 0)
+            var openCheckResult = drvfr.OpenCheck();
+            if (openCheckResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
 
             // Must run after OpenCheck and before positions and payments, because it rewrites the
             // sums and the orders they use.
-            if (ReplaceLoanPaymentOrder(doc, order) != 0)
+            if (ReplaceLoanPaymentOrder(doc, order) != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -632,20 +633,20 @@ namespace SyvoVel.Integrations.Printer
             }
 
             var taxType = TaxTypeMapper.GetTaxType(doc.TaxType);
-            if (taxType != 0)
+            if (taxType != Res.ShtrihmConsts.TAX_TYPE_DEFAULT)
             {
                 drvfr.TaxType = taxType;
             }
 
             var regResult = RegisterLoanPaymentPositions(doc.Products, fnFfdVersion);
-            if (regResult != 0)
+            if (regResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
 
             ClearPayments();
             var paymentsResult = RegisterPayments(doc.Orders);
-            if (paymentsResult != 0)
+            if (paymentsResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -655,23 +656,23 @@ namespace SyvoVel.Integrations.Printer
             drvfr.DiscountOnCheck = 0;
             drvfr.StringForPrinting = "";
             var closeCheckResult = drvfr.FNCloseCheckEx();
-            if (closeCheckResult != 0)
+            if (closeCheckResult != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
 
             drvfr.GetECRStatus();
 
-            if (drvfr.LastPrintResult != 0)
+            if (drvfr.LastPrintResult != Res.ShtrihmConsts.OK)
             {
-                var continResult = drvfr.ContinuePrint();
-                if (continResult != 0)
+                var continueResult = drvfr.ContinuePrint();
+                if (continueResult != Res.ShtrihmConsts.OK)
                 {
-                    return 0;
+                    return Res.ShtrihmConsts.OK;
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private int RegisterPositions(CSProductToDoc[] positions, int fnFfdVersion, bool isReturnSale, bool isPartialPayment, bool isCredit)
@@ -681,14 +682,14 @@ namespace SyvoVel.Integrations.Printer
                 if (String.IsNullOrWhiteSpace(lot.Product.ParentId))
                 {
                     var regResult = RegisterPosition(lot, fnFfdVersion, isReturnSale, isPartialPayment, isCredit);
-                    if (regResult != 0)
+                    if (regResult != Res.ShtrihmConsts.OK)
                     {
                         return GetResultCode();
                     }
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private int RegisterPosition(CSProductToDoc position, int fnFfdVersion, bool isReturnSale, bool isPartialPayment, bool isCredit)
@@ -696,7 +697,7 @@ namespace SyvoVel.Integrations.Printer
             var product = position.Product;
             if (!String.IsNullOrWhiteSpace(product.ParentId))
             {
-                return 0;
+                return Res.ShtrihmConsts.OK;
             }
 
             // Quantity is rounded to three decimals and sum to two, both away from zero, and
@@ -720,7 +721,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.Price = price;
 
                 // Единица измерения количества предмета расчета (тег 2108)
-                if (fnFfdVersion >= 4)
+                if (fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     drvfr.MeasureUnit = FnsTag2108Mapper.Tag2108(product.Unit);
                 }
@@ -735,7 +736,7 @@ namespace SyvoVel.Integrations.Printer
                 { // Услуга
                     drvfr.PaymentItemSign = 4;
                 }
-                else if (!String.IsNullOrEmpty(markingCode) && fnFfdVersion >= 4)
+                else if (!String.IsNullOrEmpty(markingCode) && fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 { // Товар, подлежащий обязательной маркировке средством идентификации, за исключением предмета расчета, по которому чек (БСО) сформирован с использованием средства идентификации (кроме иного предмета расчета)
                     drvfr.PaymentItemSign = 31;
                 }
@@ -761,13 +762,13 @@ namespace SyvoVel.Integrations.Printer
                 }
 
                 var operResult = drvfr.FNOperation();
-                if (operResult != 0)
+                if (operResult != Res.ShtrihmConsts.OK)
                 {
                     // Reached only when the single-line registration with an explicit Summ1 is
                     // rejected. The position is then registered again as one or two lines priced
                     // in whole cents.
                     var posResult = RegisterPositionPennyError(position, fnFfdVersion, isReturnSale, isPartialPayment, isCredit);
-                    if (posResult != 0)
+                    if (posResult != Res.ShtrihmConsts.OK)
                     {
                         return GetResultCode();
                     }
@@ -778,7 +779,7 @@ namespace SyvoVel.Integrations.Printer
                 // They are sent only on a sale under FFD version 4 or above, and only when a
                 // marking response exists. The switch picks the requisite set by the position's
                 // marking code.
-                if (!string.IsNullOrEmpty(markingResp) && !isReturnSale && fnFfdVersion >= 4)
+                if (!string.IsNullOrEmpty(markingResp) && !isReturnSale && fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     switch (position?.MarkingCode)
                     {
@@ -799,7 +800,7 @@ namespace SyvoVel.Integrations.Printer
                     drvfr.SendTagOperation(1265, 7, markingResp);
                 }
 
-                if (!string.IsNullOrEmpty(markingCode) && fnFfdVersion >= 4)
+                if (!string.IsNullOrEmpty(markingCode) && fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     // The marking code is bound to the operation after FNOperation and the
                     // industry tags. It must follow the operation it belongs to.
@@ -808,7 +809,7 @@ namespace SyvoVel.Integrations.Printer
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private int RegisterPositionPennyError(CSProductToDoc position, int fnFfdVersion, bool isReturnSale, bool isPartialPayment, bool isCredit)
@@ -816,7 +817,7 @@ namespace SyvoVel.Integrations.Printer
             var product = position.Product;
             if (!String.IsNullOrWhiteSpace(product.ParentId))
             {
-                return 0;
+                return Res.ShtrihmConsts.OK;
             }
 
             var qty = Math.Abs(Math.Round(position.Quantity, 3, MidpointRounding.AwayFromZero));
@@ -842,7 +843,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.Price = price2;
 
                 // Единица измерения количества предмета расчета (тег 2108)
-                if (fnFfdVersion >= 4)
+                if (fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     drvfr.MeasureUnit = FnsTag2108Mapper.Tag2108(product.Unit);
                 }
@@ -857,7 +858,7 @@ namespace SyvoVel.Integrations.Printer
                 { // Услуга
                     drvfr.PaymentItemSign = 4;
                 }
-                else if (!String.IsNullOrEmpty(markingCode) && fnFfdVersion >= 4)
+                else if (!String.IsNullOrEmpty(markingCode) && fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 { // Товар, подлежащий обязательной маркировке средством идентификации, за исключением предмета расчета, по которому чек (БСО) сформирован с использованием средства идентификации (кроме иного предмета расчета)
                     drvfr.PaymentItemSign = 31;
                 }
@@ -880,13 +881,13 @@ namespace SyvoVel.Integrations.Printer
                 }
 
                 var operResult = drvfr.FNOperation();
-                if (operResult != 0)
+                if (operResult != Res.ShtrihmConsts.OK)
                 {
                     return GetResultCode();
                 }
 
                 var markingResp = position.MarkingResp;
-                if (!string.IsNullOrEmpty(markingResp) && !isReturnSale && fnFfdVersion >= 4)
+                if (!string.IsNullOrEmpty(markingResp) && !isReturnSale && fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     switch (position?.MarkingCode)
                     {
@@ -915,7 +916,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.Price = price1;
 
                 // Единица измерения количества предмета расчета (тег 2108)
-                if (fnFfdVersion >= 4)
+                if (fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     drvfr.MeasureUnit = FnsTag2108Mapper.Tag2108(product.Unit);
                 }
@@ -930,7 +931,7 @@ namespace SyvoVel.Integrations.Printer
                 { // Услуга
                     drvfr.PaymentItemSign = 4;
                 }
-                else if (!String.IsNullOrEmpty(markingCode) && fnFfdVersion >= 4)
+                else if (!String.IsNullOrEmpty(markingCode) && fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 { // Товар, подлежащий обязательной маркировке средством идентификации, за исключением предмета расчета, по которому чек (БСО) сформирован с использованием средства идентификации (кроме иного предмета расчета)
                     drvfr.PaymentItemSign = 31;
                 }
@@ -953,13 +954,13 @@ namespace SyvoVel.Integrations.Printer
                 }
 
                 var operResult = drvfr.FNOperation();
-                if (operResult != 0)
+                if (operResult != Res.ShtrihmConsts.OK)
                 {
                     return GetResultCode();
                 }
 
                 var markingResp = position.MarkingResp;
-                if (!string.IsNullOrEmpty(markingResp) && !isReturnSale && fnFfdVersion >= 4)
+                if (!string.IsNullOrEmpty(markingResp) && !isReturnSale && fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     switch (position?.MarkingCode)
                     {
@@ -981,7 +982,7 @@ namespace SyvoVel.Integrations.Printer
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private int RegisterLoanPaymentPositions(CSProductToDoc[] positions, int fnFfdVersion)
@@ -991,14 +992,14 @@ namespace SyvoVel.Integrations.Printer
                 if (String.IsNullOrWhiteSpace(lot.Product.ParentId))
                 {
                     var regResult = RegisterLoanPaymentPosition(lot, fnFfdVersion);
-                    if (regResult != 0)
+                    if (regResult != Res.ShtrihmConsts.OK)
                     {
                         return GetResultCode();
                     }
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private int RegisterLoanPaymentPosition(CSProductToDoc position, int fnFfdVersion)
@@ -1006,7 +1007,7 @@ namespace SyvoVel.Integrations.Printer
             var product = position.Product;
             if (!String.IsNullOrWhiteSpace(product.ParentId))
             {
-                return 0;
+                return Res.ShtrihmConsts.OK;
             }
 
             var qty = Math.Abs(Math.Round(position.Quantity, 3, MidpointRounding.AwayFromZero));
@@ -1022,7 +1023,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.Price = price;
 
                 // Единица измерения количества предмета расчета (тег 2108)
-                if (fnFfdVersion >= 4)
+                if (fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     drvfr.MeasureUnit = FnsTag2108Mapper.Tag2108(product.Unit);
                 }
@@ -1036,17 +1037,17 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.PaymentTypeSign = 7; // ЗАЧЕТ АВАНСА 0006-409-000
 
                 var operResult = drvfr.FNOperation();
-                if (operResult != 0)
+                if (operResult != Res.ShtrihmConsts.OK)
                 {
                     var posResult = RegisterLoanPaymentPositionPennyError(position, fnFfdVersion);
-                    if (posResult != 0)
+                    if (posResult != Res.ShtrihmConsts.OK)
                     {
                         return GetResultCode();
                     }
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private int RegisterLoanPaymentPositionPennyError(CSProductToDoc position, int fnFfdVersion)
@@ -1054,7 +1055,7 @@ namespace SyvoVel.Integrations.Printer
             var product = position.Product;
             if (!String.IsNullOrWhiteSpace(product.ParentId))
             {
-                return 0;
+                return Res.ShtrihmConsts.OK;
             }
 
             var qty = Math.Abs(Math.Round(position.Quantity, 3, MidpointRounding.AwayFromZero));
@@ -1074,7 +1075,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.Price = price2;
 
                 // Единица измерения количества предмета расчета (тег 2108)
-                if (fnFfdVersion >= 4)
+                if (fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     drvfr.MeasureUnit = FnsTag2108Mapper.Tag2108(product.Unit);
                 }
@@ -1086,7 +1087,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.PaymentTypeSign = 7; // ЗАЧЕТ АВАНСА 0006-409-000
 
                 var operResult = drvfr.FNOperation();
-                if (operResult != 0)
+                if (operResult != Res.ShtrihmConsts.OK)
                 {
                     return GetResultCode();
                 }
@@ -1099,7 +1100,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.Price = price1;
 
                 // Единица измерения количества предмета расчета (тег 2108)
-                if (fnFfdVersion >= 4)
+                if (fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
                 {
                     drvfr.MeasureUnit = FnsTag2108Mapper.Tag2108(product.Unit);
                 }
@@ -1111,13 +1112,13 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.PaymentTypeSign = 7; // ЗАЧЕТ АВАНСА 0006-409-000
 
                 var operResult = drvfr.FNOperation();
-                if (operResult != 0)
+                if (operResult != Res.ShtrihmConsts.OK)
                 {
                     return GetResultCode();
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         /// <summary>
@@ -1129,7 +1130,7 @@ namespace SyvoVel.Integrations.Printer
         {
             markingCodesCheckResult = new Dictionary<string, int>();
 
-            if (fnFfdVersion >= 4)
+            if (fnFfdVersion >= Res.ShtrihmConsts.FFD_VERSION)
             {
                 foreach (var position in positions)
                 {
@@ -1147,7 +1148,7 @@ namespace SyvoVel.Integrations.Printer
 
                         // Подтвердить запись в ФН КМ
                         var checkItemBarConf2Result = drvfr.FNAcceptMarkingCode();
-                        if (checkItemBarConf2Result != 0)
+                        if (checkItemBarConf2Result != Res.ShtrihmConsts.OK)
                         {
                             return GetResultCode();
                         }
@@ -1155,7 +1156,7 @@ namespace SyvoVel.Integrations.Printer
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private int CheckMarkingCode(string markingCode, int markingCodeStatus, CSPartialFractional partialFractional = null)
@@ -1169,9 +1170,9 @@ namespace SyvoVel.Integrations.Printer
             // present. Status 3 falls into the whole-quantity branch.
             switch (markingCodeStatus)
             {
-                case 4:  // Возвращаемый товар до проверки ККТ.
-                case 6:  // возвращаемый товар после проверки ККТ
-                case 2:  // Товар в дробном исчислении
+                case Res.ShtrihmConsts.MARKING_MES_DRY_RETURN:  // Возвращаемый товар до проверки ККТ.
+                case Res.ShtrihmConsts.MARKING_MES_DRY_SOLD:  // возвращаемый товар после проверки ККТ
+                case Res.ShtrihmConsts.MARKING_MES_DRY_FOR_SALE:  // Товар в дробном исчислении
                     drvfr.DivisionalQuantity = true;
                     drvfr.Numerator = partialFractional.Num.ToString();
                     drvfr.Denominator = partialFractional.Den.ToString();
@@ -1185,7 +1186,7 @@ namespace SyvoVel.Integrations.Printer
 
             // Проверка КМ в ККТ
             var checkItemBarCodeResult2 = drvfr.FNCheckItemBarcode2();
-            if (checkItemBarCodeResult2 != 0)
+            if (checkItemBarCodeResult2 != Res.ShtrihmConsts.OK)
             {
                 return GetResultCode();
             }
@@ -1205,13 +1206,13 @@ namespace SyvoVel.Integrations.Printer
             {
                 if (isReturn)
                 {
-                    return 4; // Возвращаемый товар до проверки ККТ.
+                    return Res.ShtrihmConsts.MARKING_MES_DRY_RETURN; // Возвращаемый товар до проверки ККТ.
                 }
 
-                return partialFractional.Num == partialFractional.Den ? 1 : 2; // 1 проверяемый товар (код: 0, 1, 2 ,3 ,4) ; 2 проверяемый товар (код: 5, 6);
+                return partialFractional.Num == partialFractional.Den ? Res.ShtrihmConsts.MARKING_MES_PIECE_SOLD : Res.ShtrihmConsts.MARKING_MES_DRY_FOR_SALE; // 1 проверяемый товар (код: 0, 1, 2 ,3 ,4) ; 2 проверяемый товар (код: 5, 6);
             }
 
-            return isReturn ? 3 : 1; // Возвращаемый товар после проверки ККТ: 3, иначе: 1 Проверяемый товар
+            return isReturn ? Res.ShtrihmConsts.MARKING_MES_PIECE_RETURN : Res.ShtrihmConsts.MARKING_MES_PIECE_SOLD; // Возвращаемый товар после проверки ККТ: 3, иначе: 1 Проверяемый товар
         }
 
         /// <summary>
@@ -1262,7 +1263,7 @@ namespace SyvoVel.Integrations.Printer
                 drvfr.Summ2 = 0;
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         /// <summary>
@@ -1277,7 +1278,7 @@ namespace SyvoVel.Integrations.Printer
             drvfr.ValueOfFieldInteger = 1; // T17 R01 F07 = 1
             drvfr.GetFieldStruct();
             drvfr.WriteTable();
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private void ClearPayments()
@@ -1324,17 +1325,17 @@ namespace SyvoVel.Integrations.Printer
             var difPay = order.Sum - totalCurrentPaymentsAmount;
             if (difPay > 0.0m)
             {
-                var sch25 = difPay / 0.01m;
+                var cents = difPay / 0.01m;
                 // The loop runs while i is below difPay / 0.01, a whole number of cents.
-                for (var i = 0; i < sch25; i++)
+                for (var i = 0; i < cents; i++)
                 {
                     doc.Products[i % doc.Products.Length].Sum += 0.01m;
                 }
             }
             else if (difPay < 0.0m)
             {
-                var sch25 = difPay / 0.01m;
-                for (var i = 0; i < -sch25; i++)
+                var cents = difPay / 0.01m;
+                for (var i = 0; i < -cents; i++)
                 {
                     doc.Products[i % doc.Products.Length].Sum -= 0.01m;
                 }
@@ -1344,7 +1345,7 @@ namespace SyvoVel.Integrations.Printer
             // equals the scaled positions.
             doc.Orders = new CSOrder[] { order };
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         /// <summary>
@@ -1368,25 +1369,25 @@ namespace SyvoVel.Integrations.Printer
             // all, gives 0.
             if (vat == null)
             {
-                return 0;
+                return Res.ShtrihmConsts.TAX_NO;
             }
 
             return
-                vat == 0 ? 3 :
-                vat == .05m ? 7 :
-                vat == .07m ? 8 :
-                vat == .1m ? 2 :
-                vat == .2m ? 1 :
-                vat == .22m ? 1 :
-                0;
+                vat == 0 ? Res.ShtrihmConsts.TAX_VAT0 :
+                vat == .05m ? Res.ShtrihmConsts.TAX_VAT5 :
+                vat == .07m ? Res.ShtrihmConsts.TAX_VAT7 :
+                vat == .1m ? Res.ShtrihmConsts.TAX_VAT10 :
+                vat == .2m ? Res.ShtrihmConsts.TAX_VAT20 :
+                vat == .22m ? Res.ShtrihmConsts.TAX_VAT22 :
+                Res.ShtrihmConsts.TAX_NO;
         }
 
         public int PrintReportX()
         {
             var result = CheckStatus();
-            if (result != 0)
+            if (result != Res.ShtrihmConsts.OK)
             {
-                return -1;
+                return Res.ShtrihmConsts.ERROR;
             }
 
             return drvfr.PrintReportWithoutCleaning();
@@ -1395,9 +1396,9 @@ namespace SyvoVel.Integrations.Printer
         public int PrintReportLastDocument()
         {
             var result = CheckStatus();
-            if (result != 0)
+            if (result != Res.ShtrihmConsts.OK)
             {
-                return -1;
+                return Res.ShtrihmConsts.ERROR;
             }
 
             var repeatDocumentResult = drvfr.RepeatDocument();
@@ -1499,17 +1500,17 @@ namespace SyvoVel.Integrations.Printer
         /// </summary>
         private int CheckStatus()
         {
-            if (drvfr.CheckConnection() != 0)
+            if (drvfr.CheckConnection() != Res.ShtrihmConsts.OK)
             {
                 LoadSettings(String.Empty);
                 var connectResult = SetDeviceEnabled(true);
-                if (connectResult != 0)
+                if (connectResult != Res.ShtrihmConsts.OK)
                 {
                     return drvfr.ResultCode;
                 }
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         public int SetDeviceEnabled(bool enabled)
@@ -1532,7 +1533,7 @@ namespace SyvoVel.Integrations.Printer
                 return drvfr.Connect();
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         private int Close()
@@ -1542,7 +1543,7 @@ namespace SyvoVel.Integrations.Printer
                 return drvfr.Disconnect();
             }
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
 
         public int ShowSettings(IntPtr ptr)
@@ -1572,7 +1573,7 @@ namespace SyvoVel.Integrations.Printer
             drvfr.StringForPrinting = " ";
             drvfr.PrintString();
 
-            return 0;
+            return Res.ShtrihmConsts.OK;
         }
     }
 }
