@@ -47,7 +47,7 @@ namespace SyvoVel.Integrations.Printer
 
             // Returns an empty string when the query fails, so an empty name means the device did
             // not answer.
-            if (fptr.queryData() == 0)
+            if (fptr.queryData() == FptrConstants.LIBFPTR_OK)
             {
                 // The name and number are joined as "name №number".
                 return fptr.getParamString(65603) + " №" + fptr.getParamString(65559);
@@ -105,7 +105,7 @@ namespace SyvoVel.Integrations.Printer
 
             // On a failed query the out status is all false, so callers must check the return code
             // and not rely on the flags.
-            if (res != 0x00)
+            if (res != FptrConstants.LIBFPTR_OK)
             {
                 status = new PrinterShortStatus(isCoverOpened: false, isPaperNearEnd: false, isPaperPresent: false, isCashDrawerOpened: false);
                 return res;
@@ -234,14 +234,14 @@ namespace SyvoVel.Integrations.Printer
             fptr.setParam(65613, (double)Math.Abs(order.Sum)); //- Сумма внесения/сумма выплаты
 
             // A failure that no retry below clears returns its error code.
-            if (fptr.cashIncome() != 0x00)
+            if (fptr.cashIncome() != FptrConstants.LIBFPTR_OK)
             {
                 int errorCode = fptr.errorCode();
                 // Code 68 triggers a shift close and a retry. The other listed codes cancel an
                 // open receipt and retry, with no limit while cancelReceipt succeeds.
                 if (errorCode == 68)
                 {
-                    if (PrintCloseShift(null) == 0x00)
+                    if (PrintCloseShift(null) == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintCashIncome(order);
                     }
@@ -249,7 +249,7 @@ namespace SyvoVel.Integrations.Printer
                 else if (errorCode == 82 || errorCode == 69 || errorCode == 67 || errorCode == 12)
                 {
                     var result = fptr.cancelReceipt(); //- Код завершения команды
-                    if (result == 0)
+                    if (result == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintCashIncome(order);
                     }
@@ -257,7 +257,7 @@ namespace SyvoVel.Integrations.Printer
                 return errorCode;
             }
 
-            return 0x00;
+            return FptrConstants.LIBFPTR_OK;
         }
 
         /// <summary>
@@ -274,12 +274,12 @@ namespace SyvoVel.Integrations.Printer
             fptr.setParam(65613, (double)Math.Abs(order.Sum)); //- Сумма внесения/сумма выплаты
 
             // The same retry rules as PrintCashIncome apply.
-            if (fptr.cashOutcome() != 0x00)
+            if (fptr.cashOutcome() != FptrConstants.LIBFPTR_OK)
             {
                 int errorCode = fptr.errorCode();
                 if (errorCode == 68)
                 {
-                    if (PrintCloseShift(null) == 0x00)
+                    if (PrintCloseShift(null) == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintCashOutcome(order);
                     }
@@ -287,7 +287,7 @@ namespace SyvoVel.Integrations.Printer
                 else if (errorCode == 82 || errorCode == 69 || errorCode == 67 || errorCode == 12)
                 {
                     var result = fptr.cancelReceipt(); //- Код завершения команды
-                    if (result == 0)
+                    if (result == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintCashOutcome(order);
                     }
@@ -296,7 +296,7 @@ namespace SyvoVel.Integrations.Printer
                 return errorCode;
             }
 
-            return 0x00;
+            return FptrConstants.LIBFPTR_OK;
         }
 
         /// <summary>
@@ -317,25 +317,25 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(1021, data.Name); //- Операционист
                 fptr.setParam(1203, data.Inn); //- ИНН оператора
 
-                if (fptr.operatorLogin() != 0x00) //- Код завершения команды
+                if (fptr.operatorLogin() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
                 {
                     fptr.resetError();
                 }
             }
 
             fptr.setParam(65546, 0); //- Тип отчёта: 0 - Закрытие смены
-            if (fptr.report() != 0) //- Код завершения команды
+            if (fptr.report() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 int errorCode = fptr.errorCode();
                 // Closing a shift that is already closed counts as success.
                 if (errorCode == 73) //- Смена уже закрыта
                 {
                     fptr.resetError();
-                    return 0x00;
+                    return FptrConstants.LIBFPTR_OK;
                 }
                 else if (errorCode == 82 || errorCode == 69 || errorCode == 67 || errorCode == 12)
                 {
-                    if (fptr.cancelReceipt() == 0) //- Код завершения команды
+                    if (fptr.cancelReceipt() == FptrConstants.LIBFPTR_OK) //- Код завершения команды
                     {
                         return PrintCloseShift(data);
                     }
@@ -345,10 +345,10 @@ namespace SyvoVel.Integrations.Printer
             }
 
             // A failing closed-state query counts as success.
-            if (fptr.checkDocumentClosed() != 0) //- Код завершения команды
+            if (fptr.checkDocumentClosed() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 fptr.resetError();
-                return 0x00;
+                return FptrConstants.LIBFPTR_OK;
             }
 
             // If the report left the document open, -1 is returned without a cancel.
@@ -362,12 +362,12 @@ namespace SyvoVel.Integrations.Printer
                 fptr.continuePrint(); //- Код завершения команды - Просьба продолжить печать
 
                 fptr.resetError();
-                return 0x00; //- Возвращаем код как будто команда прошла успешно
+                return FptrConstants.LIBFPTR_OK; //- Возвращаем код как будто команда прошла успешно
             }
             else
             {
                 fptr.resetError();
-                return 0x00;
+                return FptrConstants.LIBFPTR_OK;
             }
         }
 
@@ -387,13 +387,13 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(1021, data.Name); //- Операционист
                 fptr.setParam(1203, data.Inn); //- ИНН оператора
 
-                if (fptr.operatorLogin() != 0x00) //- Код завершения команды
+                if (fptr.operatorLogin() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
                 {
                     fptr.resetError();
                 }
             }
 
-            if (fptr.openShift() != 0) //- Код завершения команды
+            if (fptr.openShift() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 int errorCode = fptr.errorCode();
                 // Opening a shift that is already open counts as success.
@@ -407,7 +407,7 @@ namespace SyvoVel.Integrations.Printer
                 {
                     // Code 68 closes the shift with the same operator data and then opens a new
                     // one. If the close fails, its error is returned.
-                    if (PrintCloseShift(data == null ? null : new CSDataShiftClose(data.Name, data.Inn)) == 0x00)
+                    if (PrintCloseShift(data == null ? null : new CSDataShiftClose(data.Name, data.Inn)) == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintOpenShift(data);
                     }
@@ -416,7 +416,7 @@ namespace SyvoVel.Integrations.Printer
                 //ДОКУМЕНТ В ЧЕКЕ НЕ ЗАКРЫТ
                 else if (errorCode == 82 || errorCode == 69 || errorCode == 67 || errorCode == 12)
                 {
-                    if (fptr.cancelReceipt() == 0)
+                    if (fptr.cancelReceipt() == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintOpenShift(data);
                     }
@@ -468,9 +468,9 @@ namespace SyvoVel.Integrations.Printer
             // step fails, the code falls through and tries to print in the current shift.
             if (IsShiftExpired())
             {
-                if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == 0x00)
+                if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                 {
-                    if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == 0x00)
+                    if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintReturnSaleDoc(doc);
                     }
@@ -478,7 +478,7 @@ namespace SyvoVel.Integrations.Printer
             }
             else if (IsShiftClosed())
             {
-                if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == 0x00)
+                if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                 {
                     return PrintReturnSaleDoc(doc);
                 }
@@ -488,14 +488,14 @@ namespace SyvoVel.Integrations.Printer
 
             // Marking codes are validated before the receipt is opened. A failure returns the
             // driver error without opening anything.
-            if (CheckMarkingCodes(fnFfdVersion, doc.Products, out IDictionary<string, uint> markingCodesCheckResult, isReturn: true) != 0)
+            if (CheckMarkingCodes(fnFfdVersion, doc.Products, out IDictionary<string, uint> markingCodesCheckResult, isReturn: true) != FptrConstants.LIBFPTR_OK)
             {
                 return fptr.errorCode();
             }
 
             fptr.setParam(1021, doc.CashierName); //- Операционист
             fptr.setParam(1203, doc.CashierInn); //- ИНН оператора
-            if (fptr.operatorLogin() != 0x00) //- Код завершения команды
+            if (fptr.operatorLogin() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 // Operator login errors are ignored so the receipt is still printed.
                 fptr.resetError(); //- При работающем = целевом ФФД данная команды выдает ошибку, по этой причине сбрасываем ошибку
@@ -525,13 +525,13 @@ namespace SyvoVel.Integrations.Printer
             // On the retry codes 82, 69, 67 and 12 the open receipt is cancelled and the whole
             // method runs again, with shift checks and marking validation repeated. There is no
             // retry limit while cancelReceipt succeeds.
-            if (fptr.openReceipt() != 0x00) //- Код завершения команды
+            if (fptr.openReceipt() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 int errorCode = fptr.errorCode();
                 //ДОКУМЕНТ В ЧЕКЕ НЕ ЗАКРЫТ
                 if (errorCode == 82 || errorCode == 69 || errorCode == 67 || errorCode == 12)
                 {
-                    if (fptr.cancelReceipt() == 0)
+                    if (fptr.cancelReceipt() == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintReturnSaleDoc(doc);
                     }
@@ -540,7 +540,7 @@ namespace SyvoVel.Integrations.Printer
                 //СТАТУС СМЕНЫ НЕ ЗАКРЫТА
                 else if (errorCode == 68)
                 {
-                    if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == 0) //- Код завершения команды):
+                    if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK) //- Код завершения команды):
                     {
                         return PrintReturnSaleDoc(doc);
                     }
@@ -557,12 +557,12 @@ namespace SyvoVel.Integrations.Printer
                 isPartialPayment = true;
             }
             //- Регистрация позиций
-            if (RegisterPositions(doc.Products, markingCodesCheckResult, fnFfdVersion, isReturnSale: true, isPartialPayment, doc.IsCredit) != 0)
+            if (RegisterPositions(doc.Products, markingCodesCheckResult, fnFfdVersion, isReturnSale: true, isPartialPayment, doc.IsCredit) != FptrConstants.LIBFPTR_OK)
             {
                 return fptr.errorCode(); //- Возврат ошибки печати
             }
 
-            if (RegisterPayments(doc.Orders) != 0x00)
+            if (RegisterPayments(doc.Orders) != FptrConstants.LIBFPTR_OK)
             {
                 return fptr.errorCode(); //- Возврат ошибки печати
             }
@@ -577,24 +577,24 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(65564, 0x00);
             }
 
-            if (fptr.closeReceipt() != 0x00) //- Код завершения команды
+            if (fptr.closeReceipt() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 return fptr.errorCode();
             }
 
             // When the closed-state query itself fails, the receipt counts as printed and 0 is
             // returned.
-            if (fptr.checkDocumentClosed() != 0x00) //- Код завершения команды
+            if (fptr.checkDocumentClosed() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 fptr.resetError();
-                return 0x00;
+                return FptrConstants.LIBFPTR_OK;
             }
 
             // A receipt that is still open after closeReceipt is cancelled and the whole document
             // is printed again from the start.
             if (!fptr.getParamBool(65644)) //- Документ закрыт?
             {
-                if (fptr.cancelReceipt() == 0x00)
+                if (fptr.cancelReceipt() == FptrConstants.LIBFPTR_OK)
                 {
                     return PrintReturnSaleDoc(doc);
                 }
@@ -607,11 +607,11 @@ namespace SyvoVel.Integrations.Printer
             {
                 fptr.continuePrint(); //- Код завершения команды - Просьба продолжить печать
                 fptr.resetError();
-                return 0x00; //- Возвращаем код как будто команда прошла успешно
+                return FptrConstants.LIBFPTR_OK; //- Возвращаем код как будто команда прошла успешно
             }
 
             fptr.resetError();
-            return 0x00; //- Код завершения команды
+            return FptrConstants.LIBFPTR_OK; //- Код завершения команды
         }
 
         /// <summary>
@@ -627,9 +627,9 @@ namespace SyvoVel.Integrations.Printer
 
             if (IsShiftExpired())
             {
-                if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == 0x00)
+                if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                 {
-                    if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == 0x00)
+                    if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintSaleDoc(doc);
                     }
@@ -637,7 +637,7 @@ namespace SyvoVel.Integrations.Printer
             }
             else if (IsShiftClosed())
             {
-                if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == 0x00)
+                if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                 {
                     return PrintSaleDoc(doc);
                 }
@@ -645,14 +645,14 @@ namespace SyvoVel.Integrations.Printer
 
             uint fnFfdVersion = GetFfdVersion();
 
-            if (CheckMarkingCodes(fnFfdVersion, doc.Products, out IDictionary<string, uint> markingCodesCheckResult, isReturn: false) != 0)
+            if (CheckMarkingCodes(fnFfdVersion, doc.Products, out IDictionary<string, uint> markingCodesCheckResult, isReturn: false) != FptrConstants.LIBFPTR_OK)
             {
                 return fptr.errorCode();
             }
 
             fptr.setParam(1021, doc.CashierName); //- Операционист
             fptr.setParam(1203, doc.CashierInn); //- ИНН оператора
-            if (fptr.operatorLogin() != 0x00) //- Код завершения команды
+            if (fptr.operatorLogin() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 fptr.resetError(); //- При работающем = целевом ФФД данная команды выдает ошибку, по этой причине сбрасываем ошибку
             }
@@ -675,14 +675,14 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(65572, true); //- Электронный чек? Продавец заполняет чек, но нет печати, чека у покупателя на руки. Проверяется по наличию адреса доставки (покупатель или электронный почтовый ящик)
             }
 
-            if (fptr.openReceipt() != 0x00) //- Код завершения команды
+            if (fptr.openReceipt() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 int errorCode = fptr.errorCode();
 
                 //ДОКУМЕНТ В ЧЕКЕ НЕ ЗАКРЫТ
                 if (errorCode == 82 || errorCode == 69 || errorCode == 67 || errorCode == 12)
                 {
-                    if (fptr.cancelReceipt() == 0)
+                    if (fptr.cancelReceipt() == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintSaleDoc(doc);
                     }
@@ -691,7 +691,7 @@ namespace SyvoVel.Integrations.Printer
                 //СТАТУС СМЕНЫ НЕ ЗАКРЫТА
                 else if (errorCode == 68)
                 {
-                    if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == 0)
+                    if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintSaleDoc(doc);
                     }
@@ -708,12 +708,12 @@ namespace SyvoVel.Integrations.Printer
                 isPartialPayment = true;
             }
             //- Регистрация позиций
-            if (RegisterPositions(doc.Products, markingCodesCheckResult, fnFfdVersion, isReturnSale: false, isPartialPayment, doc.IsCredit) != 0)
+            if (RegisterPositions(doc.Products, markingCodesCheckResult, fnFfdVersion, isReturnSale: false, isPartialPayment, doc.IsCredit) != FptrConstants.LIBFPTR_OK)
             {
                 return fptr.errorCode(); //- Возврат ошибки печати
             }
 
-            if (RegisterPayments(doc.Orders) != 0x00)
+            if (RegisterPayments(doc.Orders) != FptrConstants.LIBFPTR_OK)
             {
                 return fptr.errorCode(); //- Возврат ошибки печати
             }
@@ -727,22 +727,22 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(65564, 0x00);
             }
 
-            if (fptr.closeReceipt() != 0x00) //- Код завершения команды
+            if (fptr.closeReceipt() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 return fptr.errorCode();
             }
 
-            if (fptr.checkDocumentClosed() != 0x00) //- Код завершения команды
+            if (fptr.checkDocumentClosed() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 fptr.resetError();
-                return 0x00;
+                return FptrConstants.LIBFPTR_OK;
             }
 
             // A receipt that is still open is cancelled and the sale is printed again from the
             // start.
             if (!fptr.getParamBool(65644)) //- Документ закрыт?
             {
-                if (fptr.cancelReceipt() == 0x00)
+                if (fptr.cancelReceipt() == FptrConstants.LIBFPTR_OK)
                 {
                     return PrintSaleDoc(doc);
                 }
@@ -753,11 +753,11 @@ namespace SyvoVel.Integrations.Printer
             {
                 fptr.continuePrint(); //- Код завершения команды - Просьба продолжить печать
                 fptr.resetError();
-                return 0x00; //- Возвращаем код как будто команда прошла успешно
+                return FptrConstants.LIBFPTR_OK; //- Возвращаем код как будто команда прошла успешно
             }
 
             fptr.resetError();
-            return 0x00; //- Код завершения команды
+            return FptrConstants.LIBFPTR_OK; //- Код завершения команды
         }
 
         /// <summary>
@@ -784,9 +784,9 @@ namespace SyvoVel.Integrations.Printer
 
             if (IsShiftExpired())
             {
-                if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == 0x00)
+                if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                 {
-                    if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == 0x00)
+                    if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintLoanPaymentDoc(loanPaymentDoc);
                     }
@@ -794,7 +794,7 @@ namespace SyvoVel.Integrations.Printer
             }
             else if (IsShiftClosed())
             {
-                if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == 0x00)
+                if (PrintOpenShift(new CSDataShiftOpen(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                 {
                     return PrintLoanPaymentDoc(loanPaymentDoc);
                 }
@@ -804,7 +804,7 @@ namespace SyvoVel.Integrations.Printer
 
             fptr.setParam(1021, doc.CashierName); //- Операционист
             fptr.setParam(1203, doc.CashierInn); //- ИНН оператора
-            if (fptr.operatorLogin() != 0x00) //- Код завершения команды
+            if (fptr.operatorLogin() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 fptr.resetError(); //- При работающем = целевом ФФД данная команды выдает ошибку, по этой причине сбрасываем ошибку
             }
@@ -828,13 +828,13 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(65572, true); //- Электронный чек? Продавец заполняет чек, но нет печати, чека у покупателя на руки. Проверяется по наличию адреса доставки (покупатель или электронный почтовый ящик)
             }
 
-            if (fptr.openReceipt() != 0x00) //- Код завершения команды
+            if (fptr.openReceipt() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 int errorCode = fptr.errorCode();
                 //ДОКУМЕНТ В ЧЕКЕ НЕ ЗАКРЫТ
                 if (errorCode == 82 || errorCode == 69 || errorCode == 67 || errorCode == 12)
                 {
-                    if (fptr.cancelReceipt() == 0)
+                    if (fptr.cancelReceipt() == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintLoanPaymentDoc(loanPaymentDoc);
                     }
@@ -843,7 +843,7 @@ namespace SyvoVel.Integrations.Printer
                 //СТАТУС СМЕНЫ НЕ ЗАКРЫТА
                 else if (errorCode == 68)
                 {
-                    if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == 0x00)
+                    if (PrintCloseShift(new CSDataShiftClose(doc.CashierName, doc.CashierInn)) == FptrConstants.LIBFPTR_OK)
                     {
                         return PrintLoanPaymentDoc(loanPaymentDoc);
                     }
@@ -853,12 +853,12 @@ namespace SyvoVel.Integrations.Printer
             }
 
             //- Регистрация позиций
-            if (RegisterLoanPaymentPositions(doc.Products, fnFfdVersion) != 0)
+            if (RegisterLoanPaymentPositions(doc.Products, fnFfdVersion) != FptrConstants.LIBFPTR_OK)
             {
                 return fptr.errorCode(); //- Возврат ошибки печати
             }
 
-            if (RegisterPayments(doc.Orders) != 0x00)
+            if (RegisterPayments(doc.Orders) != FptrConstants.LIBFPTR_OK)
             {
                 return fptr.errorCode(); //- Возврат ошибки печати
             }
@@ -866,20 +866,20 @@ namespace SyvoVel.Integrations.Printer
             // Loan payment receipts always close with payment type 0.
             fptr.setParam(65564, 0x00);
 
-            if (fptr.closeReceipt() != 0x00) //- Код завершения команды
+            if (fptr.closeReceipt() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 return fptr.errorCode();
             }
 
-            if (fptr.checkDocumentClosed() != 0x00) //- Код завершения команды
+            if (fptr.checkDocumentClosed() != FptrConstants.LIBFPTR_OK) //- Код завершения команды
             {
                 fptr.resetError();
-                return 0x00;
+                return FptrConstants.LIBFPTR_OK;
             }
 
             if (!fptr.getParamBool(65644)) //- Документ закрыт?
             {
-                if (fptr.cancelReceipt() == 0x00)
+                if (fptr.cancelReceipt() == FptrConstants.LIBFPTR_OK)
                 {
                     return PrintLoanPaymentDoc(loanPaymentDoc);
                 }
@@ -890,11 +890,11 @@ namespace SyvoVel.Integrations.Printer
             {
                 fptr.continuePrint(); //- Код завершения команды - Просьба продолжить печать
                 fptr.resetError();
-                return 0x00; //- Возвращаем код как будто команда прошла успешно
+                return FptrConstants.LIBFPTR_OK; //- Возвращаем код как будто команда прошла успешно
             }
 
             fptr.resetError();
-            return 0x00; //- Код завершения команды
+            return FptrConstants.LIBFPTR_OK; //- Код завершения команды
         }
 
         /// <summary>
@@ -1052,7 +1052,7 @@ namespace SyvoVel.Integrations.Printer
             // construction opens the device.
             if (!fptr.isOpened()) //- Проверяем состояние драйвера
             {
-                if (SetDeviceEnabled(true) != 0) //- Код завершения команды - Попытка включить ККТ
+                if (SetDeviceEnabled(true) != FptrConstants.LIBFPTR_OK) //- Код завершения команды - Попытка включить ККТ
                 {
                     return fptr.errorCode(); //- Возврат ошибки печати
                 }
@@ -1215,14 +1215,14 @@ namespace SyvoVel.Integrations.Printer
             {
                 if (String.IsNullOrWhiteSpace(position.Product.ParentId))
                 {
-                    if (RegisterPosition(position, markingCodesCheckResult, fnFfdVersion, isReturnSale, isPartialPayment, isCredit) != 0)
+                    if (RegisterPosition(position, markingCodesCheckResult, fnFfdVersion, isReturnSale, isPartialPayment, isCredit) != FptrConstants.LIBFPTR_OK)
                     {
                         return fptr.errorCode(); //- Возврат ошибки печати
                     }
                 }
             }
 
-            return 0x00;
+            return FptrConstants.LIBFPTR_OK;
         }
 
         /// <summary>
@@ -1385,7 +1385,7 @@ namespace SyvoVel.Integrations.Printer
                 }
 
                 // Регистрация позиции
-                if (fptr.registration() != 0)
+                if (fptr.registration() != FptrConstants.LIBFPTR_OK)
                 {
                     // Регистрация позиции в случае ошибки (недостаточности копеек для печати позиции) 
                     if (RegisterPositionPennyError(position: position,
@@ -1395,7 +1395,7 @@ namespace SyvoVel.Integrations.Printer
                                                    isReturnSale: isReturn,
                                                    isPartialPayment: isPartialPayment,
                                                    isCredit: isCredit)
-                        != 0)
+                        != FptrConstants.LIBFPTR_OK)
                     {
                         return fptr.errorCode(); //- Возврат ошибки печати
                     }
@@ -1439,8 +1439,8 @@ namespace SyvoVel.Integrations.Printer
             var quantityIncreased = Math.Round(quantity - quantityNoPennyError, 3, MidpointRounding.AwayFromZero);
             // These discounts compare the two split lines against position.Price rather than
             // against sum / quantity. They are set only when they are not zero.
-            var differense_re = Math.Abs(Math.Round(quantityIncreased * position.Price - quantityIncreased * price, 2, MidpointRounding.AwayFromZero));
-            var differense_de = Math.Abs(Math.Round(quantityNoPennyError * position.Price - quantityNoPennyError * priceIncreased, 2, MidpointRounding.AwayFromZero));
+            var discountAtPrice = Math.Abs(Math.Round(quantityIncreased * position.Price - quantityIncreased * price, 2, MidpointRounding.AwayFromZero));
+            var discountAtIncreasedPrice = Math.Abs(Math.Round(quantityNoPennyError * position.Price - quantityNoPennyError * priceIncreased, 2, MidpointRounding.AwayFromZero));
 
             //- ТТО
             var taxType = GetTaxType(position.Taxes);
@@ -1507,11 +1507,11 @@ namespace SyvoVel.Integrations.Printer
                     fptr.setParam(65851, FnsTag2108Mapper.Tag2108(product.Unit)); // Unit
                 }
 
-                fptr.setParam(65569, (int)taxType);
+                fptr.setParam(65569, taxType);
 
-                if (differense_de != 0)
+                if (discountAtIncreasedPrice != 0)
                 {
-                    fptr.setParam(65562, (double)differense_de);
+                    fptr.setParam(65562, (double)discountAtIncreasedPrice);
                 }
 
                 if (product.IsExcisable)
@@ -1550,7 +1550,7 @@ namespace SyvoVel.Integrations.Printer
                 }
 
                 // Регистрация позиции
-                if (fptr.registration() != 0)
+                if (fptr.registration() != FptrConstants.LIBFPTR_OK)
                 {
                     return fptr.errorCode(); //- Возврат ошибки печати
                 }
@@ -1615,11 +1615,11 @@ namespace SyvoVel.Integrations.Printer
                     fptr.setParam(65851, FnsTag2108Mapper.Tag2108(product.Unit)); // Unit
                 }
 
-                fptr.setParam(65569, (int)taxType);
+                fptr.setParam(65569, taxType);
 
-                if (differense_re != 0)
+                if (discountAtPrice != 0)
                 {
-                    fptr.setParam(65562, (double)differense_re);
+                    fptr.setParam(65562, (double)discountAtPrice);
                 }
 
                 if (product.IsExcisable)
@@ -1658,7 +1658,7 @@ namespace SyvoVel.Integrations.Printer
                 }
 
                 // Регистрация позиции
-                if (fptr.registration() != 0)
+                if (fptr.registration() != FptrConstants.LIBFPTR_OK)
                 {
                     return fptr.errorCode(); //- Возврат ошибки печати
                 }
@@ -1683,14 +1683,14 @@ namespace SyvoVel.Integrations.Printer
             {
                 if (String.IsNullOrWhiteSpace(position.Product.ParentId))
                 {
-                    if (RegisterLoanPaymentPosition(position, fnFfdVersion) != 0)
+                    if (RegisterLoanPaymentPosition(position, fnFfdVersion) != FptrConstants.LIBFPTR_OK)
                     {
                         return fptr.errorCode(); //- Возврат ошибки печати
                     }
                 }
             }
 
-            return 0x00;
+            return FptrConstants.LIBFPTR_OK;
         }
 
         /// <summary>
@@ -1735,10 +1735,10 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(1214, 7); //- Признак способа расчета - оплата в соответствии с графиком
 
                 // Регистрация позиции
-                if (fptr.registration() != 0)
+                if (fptr.registration() != FptrConstants.LIBFPTR_OK)
                 {
                     // Регистрация позиции в случае ошибки (недостаточности копеек для печати позиции) 
-                    if (RegisterLoanPaymentPositionPennyError(position: position, fnFfdVersion: fnFfdVersion) != 0)
+                    if (RegisterLoanPaymentPositionPennyError(position: position, fnFfdVersion: fnFfdVersion) != FptrConstants.LIBFPTR_OK)
                     {
                         return fptr.errorCode(); //- Возврат ошибки печати
                     }
@@ -1797,7 +1797,7 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(1214, 7); //- Признак способа расчета - оплата в соответствии с графиком
 
                 // Регистрация позиции
-                if (fptr.registration() != 0)
+                if (fptr.registration() != FptrConstants.LIBFPTR_OK)
                 {
                     return fptr.errorCode(); //- Возврат ошибки печати
                 }
@@ -1821,7 +1821,7 @@ namespace SyvoVel.Integrations.Printer
                 fptr.setParam(1214, 7); //- Признак способа расчета - оплата в соответствии с графиком
 
                 // Регистрация позиции
-                if (fptr.registration() != 0)
+                if (fptr.registration() != FptrConstants.LIBFPTR_OK)
                 {
                     return fptr.errorCode(); //- Возврат ошибки печати
                 }
@@ -1980,7 +1980,7 @@ namespace SyvoVel.Integrations.Printer
                 {
                     fptr.setParam(65564, 1);
                     fptr.setParam(65565, (double)noncashPaymentSum);
-                    if (fptr.payment() != 0x00)
+                    if (fptr.payment() != FptrConstants.LIBFPTR_OK)
                     {
                         return fptr.errorCode(); //- Возврат ошибки печати
                     }
@@ -1991,7 +1991,7 @@ namespace SyvoVel.Integrations.Printer
                 {
                     fptr.setParam(65564, 0);
                     fptr.setParam(65565, (double)cashPaymentSum);
-                    if (fptr.payment() != 0x00)
+                    if (fptr.payment() != FptrConstants.LIBFPTR_OK)
                     {
                         return fptr.errorCode(); //- Возврат ошибки печати
                     }
@@ -2001,7 +2001,7 @@ namespace SyvoVel.Integrations.Printer
                 }
             }
 
-            return 0;
+            return FptrConstants.LIBFPTR_OK;
         }
 
         /// <summary>
