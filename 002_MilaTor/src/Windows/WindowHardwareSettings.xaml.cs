@@ -43,7 +43,7 @@ namespace MilaTor.Windows
         {
             // A null IsChecked counts as false, so an indeterminate box turns the GPU switch off.
             GpuUtils.SetDisableGpu(checkboxDisableGpu.IsChecked.GetValueOrDefault());
-            var result = MessageBox.Show(Strings.Hw_DisableGpuSaved, Strings.Common_Success, MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show(Strings.Hw_DisableGpuSaved, Strings.Common_Success, MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private void ApplyTexts()
@@ -250,7 +250,7 @@ namespace MilaTor.Windows
             }
         }
 
-        private void СomPortsScalesTypesComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        private void ScalesTypesComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             UpdateScalesDocumentation();
         }

@@ -254,7 +254,7 @@ namespace MilaTor.Windows
 		/// <param name="type">Тип облачной кассы</param>
 		private void OnSettingsCloudCheckoutTypeSelected(CloudCheckoutType type)
 		{
-			WindowCloudCheckoutАuthorization window = new WindowCloudCheckoutАuthorization(type)
+			WindowCloudCheckoutAuthorization window = new WindowCloudCheckoutAuthorization(type)
 			{
 				Owner = this
 			};
@@ -510,7 +510,7 @@ namespace MilaTor.Windows
 			// Reached only while the button is visible, which requires remoteVersion to be set.
 			if (MessageBox.Show(string.Format(Strings.Main_NewVersionPrompt, remoteVersion.Description), string.Format(Strings.Main_NewVersionTitle, remoteVersion.Name), MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
 			{
-				WindowUpdateProgress windows = new WindowUpdateProgress
+				WindowUpdateProgress window = new WindowUpdateProgress
 				{
 					Owner = this
 				};
@@ -518,7 +518,7 @@ namespace MilaTor.Windows
 				// The main window is hidden while the update dialog is modal and shown again once
 				// that dialog closes.
 				Visibility = Visibility.Collapsed;
-				windows.ShowDialog();
+				window.ShowDialog();
 
 				buttonNewVersion.Visibility = Visibility.Collapsed;
 				Visibility = Visibility.Visible;

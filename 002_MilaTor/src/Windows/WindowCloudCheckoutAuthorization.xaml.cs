@@ -5,11 +5,11 @@ using System.Windows;
 
 namespace MilaTor.Windows
 {
-	public partial class WindowCloudCheckoutАuthorization : Window
+	public partial class WindowCloudCheckoutAuthorization : Window
 	{
 		CloudCheckoutType CloudCheckoutType { get; set; }
 
-		public WindowCloudCheckoutАuthorization(CloudCheckoutType cloudCheckoutType)
+		public WindowCloudCheckoutAuthorization(CloudCheckoutType cloudCheckoutType)
 		{
 			InitializeComponent();
 			InitializeFiscalizationCombobox();
