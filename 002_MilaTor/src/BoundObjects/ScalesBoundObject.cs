@@ -108,7 +108,7 @@ namespace MilaTor.BoundObjects
                         scales.scalesPort.DataReceived += ScalesMassakDataReceived;
                         break;
                     case ScalesType.Mertech:
-                        scales.scalesPort.DataReceived += ScalesMerDataReceived;
+                        scales.scalesPort.DataReceived += ScalesMertechDataReceived;
                         break;
                 }
             }
@@ -128,7 +128,7 @@ namespace MilaTor.BoundObjects
                         break;
                     // The Mertech handler's last-value memory is reset as well.
                     case ScalesType.Mertech:
-                        scales.scalesPort.DataReceived -= ScalesMerDataReceived;
+                        scales.scalesPort.DataReceived -= ScalesMertechDataReceived;
                         lastMertechResult = 0;
                         break;
                 }
@@ -150,20 +150,20 @@ namespace MilaTor.BoundObjects
             int pos = str.IndexOf("kg");
             if (pos != -1)
             {
-                string str1 = str.Substring(0, pos);
-                double fResult;
-                if (double.TryParse(str1, out fResult))
+                string weightText = str.Substring(0, pos);
+                double weight;
+                if (double.TryParse(weightText, out weight))
                 {
                     // A whole number above 30 is read as a fraction, so 125 becomes 0.125.
-                    if (fResult % 1 == 0 && fResult > 30) // это значит ввели дробное значение без запятой ?!?!
-                        fResult = Convert.ToDouble($"0.{fResult}");
+                    if (weight % 1 == 0 && weight > 30) // это значит ввели дробное значение без запятой ?!?!
+                        weight = Convert.ToDouble($"0.{weight}");
 
-                    SendWeight(fResult, callback);
+                    SendWeight(weight, callback);
                 }
             }
         }
 
-        void ScalesMerDataReceived(object sender, SerialDataReceivedEventArgs e)
+        void ScalesMertechDataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             Thread.Sleep(200);
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
@@ -176,24 +176,24 @@ namespace MilaTor.BoundObjects
             int pos = str.LastIndexOf("kg");
             if (pos != -1)
             {
-                string str1 = str.Substring(0, pos);
+                string weightText = str.Substring(0, pos);
                 // Only the six characters just before the last "kg" are parsed, or all of them
                 // when there are fewer.
-                str1 = str1.Substring(Math.Max(0, str1.Length - 6));
-                double fResult;
-                if (double.TryParse(str1, out fResult))
+                weightText = weightText.Substring(Math.Max(0, weightText.Length - 6));
+                double weight;
+                if (double.TryParse(weightText, out weight))
                 {
-                    if (fResult % 1 == 0 && fResult > 30) // это значит ввели дробное значение без запятой ?!?!
-                        fResult = Convert.ToDouble($"0.{fResult}");
+                    if (weight % 1 == 0 && weight > 30) // это значит ввели дробное значение без запятой ?!?!
+                        weight = Convert.ToDouble($"0.{weight}");
 
                     // Mertech repeats the same reading, so only a changed value is sent;
                     // StopSendWeight resets this to 0 so the next start sends the first reading
                     // again.
-                    if (fResult != lastMertechResult)
+                    if (weight != lastMertechResult)
                     {
-                        lastMertechResult = fResult;
+                        lastMertechResult = weight;
 
-                        SendWeight(fResult, callback);
+                        SendWeight(weight, callback);
                     }
                 }
             }
@@ -214,19 +214,19 @@ namespace MilaTor.BoundObjects
 
             // The last ten hex characters (five bytes) are kept, and characters 4..7 hold the
             // weight in grams; dividing by 1000 gives kilograms, so 1000 becomes 1.0.
-            double fResult = ConvertBuffer(str, 4, 8, 4) / 1000.0;
+            double weight = ConvertBuffer(str, 4, 8, 4) / 1000.0;
 
-            SendWeight(fResult, callback);
+            SendWeight(weight, callback);
         }
 
-        public static double ConvertBuffer(string str1, int start, int end, int byteLength = 0)
+        public static double ConvertBuffer(string frame, int start, int end, int byteLength = 0)
         {
             try
             {
                 // Takes hex characters start..end-1 (e.g. 4..8 gives four characters, two bytes);
                 // any parse or range failure yields 0 rather than throwing, so a bad frame reads
                 // as zero weight.
-                var str = str1.Substring(start, end - start);
+                var str = frame.Substring(start, end - start);
                 var chars = str.Where(x => x != ' ').Select(x => x.ToString()).ToList();
                 // With byteLength 4 and only two hex bytes filled, the upper two bytes stay zero,
                 // so BitConverter reads a little-endian Int32 from two data bytes: "E803" gives
