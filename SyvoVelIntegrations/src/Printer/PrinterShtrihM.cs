@@ -1401,8 +1401,7 @@ namespace SyvoVel.Integrations.Printer
                 return Res.ShtrihmConsts.ERROR;
             }
 
-            var repeatDocumentResult = drvfr.RepeatDocument();
-            return repeatDocumentResult;
+            return drvfr.RepeatDocument();
         }
 
         /// <summary>
@@ -1428,7 +1427,7 @@ namespace SyvoVel.Integrations.Printer
             // Numeric replacements must therefore be plain numbers, or the result is not valid
             // JSON.
             var json = "{\"errors\":{\"documentNumber\":documentNumberInfo,\"fn\":{\"code\":fnCodeInfo,\"description\":\"fnDescriptionInfo\"},\"fnCommandCode\":fnCommandCodeInfo,\"lastSuccessConnectionDateTime\":\"lastSuccessConnectionDateTimeInfo\",\"network\":{\"code\":networkCodeInfo,\"description\":\"networkDescriptionInfo\"},\"ofd\":{\"code\":ofdCodeInfo,\"description\":\"ofdDescriptionInfo\"}},\"status\":{\"lastSuccessKeysUpdate\":\"lastSuccessKeysUpdateInfo\",\"notSentCount\":notSentCountInfo,\"notSentFirstDocDateTime\":\"notSentFirstDocDateTimeInfo\",\"notSentFirstDocNumber\":notSentFirstDocNumberInfo},\"warnings\":{}}";
-            var result = json.Replace("documentNumberInfo", drvfr.DocumentNumber.ToString())
+            return json.Replace("documentNumberInfo", drvfr.DocumentNumber.ToString())
                 .Replace("fnCodeInfo", $"{drvfr.FNWarningFlags}")
                 .Replace("fnDescriptionInfo", GetFnDescriptionInfo(drvfr.FNWarningFlags) ?? "")
                 .Replace("fnCommandCodeInfo", "-1")
@@ -1442,8 +1441,6 @@ namespace SyvoVel.Integrations.Printer
                 .Replace("notSentFirstDocDateTimeInfo", $"{drvfr.Date.Date.ToShortDateString()} {drvfr.Time.TimeOfDay}")
                 .Replace("notSentFirstDocNumberInfo", drvfr.DocumentNumber.ToString())
                 ;
-
-            return result;
         }
 
         /// <summary>

@@ -109,9 +109,7 @@ namespace SyvoVel.Integrations.QRDisplay
         public async Task<QRStatus> GetQRStatus()
         {
             var content = await httpClient.GetStringAsync("getDynamicQRStatus");
-            var response = JsonConvert.DeserializeObject<QRStatus>(content);
-
-            return response;
+            return JsonConvert.DeserializeObject<QRStatus>(content);
         }
 
         /// <summary>
@@ -157,8 +155,7 @@ namespace SyvoVel.Integrations.QRDisplay
         public async Task<QRDisplaySettingsResponse> GetSettings()
         {
             var content = await httpClient.GetStringAsync("getDriverSettings");
-            var response = JsonConvert.DeserializeObject<QRDisplaySettingsResponse>(content);
-            return response;
+            return JsonConvert.DeserializeObject<QRDisplaySettingsResponse>(content);
         }
 
         /// <summary>
